@@ -1,0 +1,25 @@
+/*
+ * Declares an opaque 16-byte native exception_ptr value whose Destroy entry hands its address to
+ * Module1.__ExceptionPtrDestroy for cleanup.
+ */
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace std
+{
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    [NativeCppClass]
+    internal struct exception_ptr
+    {
+        // static method - indirect invocation
+        [SpecialName]
+        public static unsafe void Destroy(exception_ptr* A_0)
+        {
+            Module1.__ExceptionPtrDestroy((void*)A_0);
+        }
+
+        // field
+        private Int64 value;
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+
+using Bririvia.Data.Keyboard;
+using Bririvia.Game;
+using Bririvia.Keyboard.Common.EyeGaze;
+
+
+namespace Bririvia.Keyboard
+{
+    /// <summary>
+    /// CustomKeyboardWindow.xaml の相互作用ロジック
+    /// </summary>
+    public partial class CustomKeyboardWindow : KeyboardWindowBase, INotifyPropertyChanged, IEyeGazePointListener
+    {
+        /// <summary>
+        /// ゲーム要素トグルキーからのゲーム要素操作にてOffセット終了時に呼ばれる
+        /// </summary>
+        /// <param name="gameElementKey"></param>
+        private void OnGameToggleKeyOperatorLeave(GameElementToggleKey gameElementKey){
+			if( m_gameServiceClient == null ) {
+                return;
+            }
+			// Maps each held element to its configured value; a repeated element keeps the last
+			// value, and a null OperateElementValues leaves the map empty and genki at None.
+			Dictionary<GameControllerElements,sbyte> tebi = new Dictionary<GameControllerElements, sbyte>();
+			GameControllerElements genki = GameControllerElements.None;
+            for( int i = 0; gameElementKey.OperateElementValues!=null && i < gameElementKey.OperateElementValues.Length; i++){
+				GameControllerElements mambeni = gameElementKey.OperateElementValues[i].Element;
+				// genki accumulates every held element as flags so the ON_OFF case can test them
+				// all at once.
+				genki |= mambeni;
+				tebi[mambeni] = gameElementKey.OperateElementValues[i].Value;
+			}
+			Dictionary<GameControllerElements,sbyte> additionalValues = new Dictionary<GameControllerElements, sbyte>();
+			GameControllerElements additionalElements = GameControllerElements.None;
+			for( int i = 0; gameElementKey.AdditionalOperateElementValues!=null && i < gameElementKey.AdditionalOperateElementValues.Length; i++){
+				GameControllerElements mambeni = gameElementKey.AdditionalOperateElementValues[i].Element;
+				additionalElements |= mambeni;
+				additionalValues[mambeni] = gameElementKey.AdditionalOperateElementValues[i].Value;
+			}
+			// Nothing is reset unless the key both holds elements and adds extra ones; either list
+			// empty or null skips the call.
+			if( genki != GameControllerElements.None && additionalElements != GameControllerElements.None ){
+				try {
+					switch(gameElementKey.OperateMode){
+						// ON_OFF resets the extra elements only while every held element is still
+						// operating; a partial set leaves them untouched.
+						case GameToggleKeyOperationModes.ON_OFF://オンオフが指定された場合には、追加操作のゲーム要素を非検出にする。
+							//キーの操作しているゲーム要素がすべて操作中の場合
+							if((CustomKeyboardStates.Instance.OperatingGameElements & genki)==genki){
+								//操作の反映
+								CustomKeyboardStates.Instance.OperatingGameElements =
+									m_gameServiceClient.SetElementValue(
+										additionalElements,
+										0);
+							}
+							break;
+						case GameToggleKeyOperationModes.ON_CONTINUE://押下開始が指定された場合には、追加操作のゲーム要素を非検出にする。
+                            // ON_CONTINUE resets the extra elements without checking the held
+                            // ones.
+                            CustomKeyboardStates.Instance.OperatingGameElements =
+									m_gameServiceClient.SetElementValue(
+										additionalElements,
+										0);
+							break;
+						default:
+							break;
+                    }
+				} catch(System.Exception e) {
+					// A failure in the call is logged as a warning and OperatingGameElements keeps
+					// its previous value.
+					ApplicationTraceSource.TraceEvent(TraceEventType.Warning, 0, e.ToString());
+				}
+			}
+		}
+    }
+}
