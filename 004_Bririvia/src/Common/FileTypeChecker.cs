@@ -9,7 +9,7 @@ namespace Bririvia.Common
 	{
 		static FileTypeChecker()
 		{
-			s_imageMovieFileFilter = "画像・動画ファイル(*.bmp,*.gif,*.jpg,*.jpeg,*.png,*tif,*.tiff,*.avi,*.asf,*.m2ts,*.m4a,*.mkv,*.mov,*.mp4,*.m4v,*.mpeg,*.mpg,*.qt,*.ts,*.wmv)|*.png;*.jpg;*.jpeg;*.bmp;*.gif;*.tif;*.tiff;*.avi;*.asf;*.m2ts;*.m4a;*.mkv;*.mov;*.mp4;*.m4v;*.mpeg;*.mpg;*.qt;*.ts;*.wmv";
+			s_imageMovieFileFilter = "画像・動画ファイル(*.bmp,*.gif,*.jpg,*.jpeg,*.png,*.tif,*.tiff,*.avi,*.asf,*.m2ts,*.m4a,*.mkv,*.mov,*.mp4,*.m4v,*.mpeg,*.mpg,*.qt,*.ts,*.wmv)|*.png;*.jpg;*.jpeg;*.bmp;*.gif;*.tif;*.tiff;*.avi;*.asf;*.m2ts;*.m4a;*.mkv;*.mov;*.mp4;*.m4v;*.mpeg;*.mpg;*.qt;*.ts;*.wmv";
 			s_imageFileFilter = "画像ファイル(*.bmp,*.gif,*.jpg,*.jpeg,*.png,*.tif,*.tiff)|*.png;*.jpg;*.jpeg;*.bmp;*.gif;*.tif;*.tiff";
 			s_imageFileExtensions = new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff" };
 			s_movieFileFilter = "動画ファイル(*.avi,*.asf,*.m2ts,*.m4a,*.mkv,*.mov,*.mp4,*.m4v,*.mpeg,*.mpg,*.qt,*.ts,*.wmv)|*.avi;*.asf;*.m2ts;*.m4a;*.mkv;*.mov;*.mp4;*.m4v;*.mpeg;*.mpg;*.qt;*.ts;*.wmv";

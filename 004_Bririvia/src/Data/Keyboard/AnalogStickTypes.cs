@@ -1,0 +1,11 @@
+namespace Bririvia.Data.Keyboard
+{
+    /// <summary>
+    /// アナログスティックの種類。
+    /// </summary>
+    public enum AnalogStickTypes
+    {
+        LeftStick,
+        RightStick
+    }
+}

@@ -1,0 +1,11 @@
+namespace Bririvia.Data.Keyboard
+{
+    /// <summary>
+    /// キーの表示モード。
+    /// </summary>
+    public enum ImageTextKeyDisplayModes
+    {
+        Text,
+        Image
+    }
+}

@@ -1,0 +1,12 @@
+using System.ServiceModel;
+
+namespace Bririvia.Ipc
+{
+    // IPCサービスのコントラクト
+    [ServiceContract]
+    public interface IApplicationIpcService
+    {
+        [OperationContract]
+        void NotifyKeyboardSaved(string name);
+    }
+}
