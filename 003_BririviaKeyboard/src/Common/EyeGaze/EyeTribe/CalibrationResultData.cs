@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
@@ -35,23 +36,23 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             var calibxml_deg = resultDataElement.Element("deg");
             if (calibxml_deg != null)
             {
-                // float.Parse uses the current culture, so on a machine whose locale uses a comma
-                // as the decimal separator, "0.5" would fail or parse incorrectly.
-                calibResult.AverageErrorDegrees = float.Parse(calibxml_deg.Value);
+                // The tracker writes '.' as the decimal separator, so the invariant culture reads
+                // "0.5" the same on every machine.
+                calibResult.AverageErrorDegrees = float.Parse(calibxml_deg.Value, CultureInfo.InvariantCulture);
             }
 
             // <degl> キャリブレーションの平均誤差(単位：度。左目)
             var calibxml_degl = resultDataElement.Element("degl");
             if (calibxml_degl != null)
             {
-                calibResult.LeftEyesAverageErrorDegrees = float.Parse(calibxml_degl.Value);
+                calibResult.LeftEyesAverageErrorDegrees = float.Parse(calibxml_degl.Value, CultureInfo.InvariantCulture);
             }
 
             // <degr> キャリブレーションの平均誤差(単位：度。右目) 
             var calibxml_degr = resultDataElement.Element("degr");
             if (calibxml_degr != null)
             {
-                calibResult.RightEyesAverageErrorDegrees = float.Parse(calibxml_degr.Value);
+                calibResult.RightEyesAverageErrorDegrees = float.Parse(calibxml_degr.Value, CultureInfo.InvariantCulture);
             }
 
             // キャリブレーションポイントごとの処理順と個々のキャリブレーションデータ
@@ -288,21 +289,21 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             var calibxml_result = containerElement.Element(valueName);
             if (calibxml_result != null)
             {
-                // This parse uses the current culture, like the others. A non-numeric value throws
-                // a FormatException.
-                resultData.Value = float.Parse(calibxml_result.Value);
+                // This parse uses the invariant culture, like the others. A non-numeric value
+                // throws a FormatException.
+                resultData.Value = float.Parse(calibxml_result.Value, CultureInfo.InvariantCulture);
             }
 
             var calibxml_deg = containerElement.Element(leftEyesValueName);
             if (calibxml_deg != null)
             {
-                resultData.LeftEyesValue = float.Parse(calibxml_deg.Value);
+                resultData.LeftEyesValue = float.Parse(calibxml_deg.Value, CultureInfo.InvariantCulture);
             }
 
             var calibxml_degl = containerElement.Element(rightEyesValueName);
             if (calibxml_degl != null)
             {
-                resultData.RightEyesValue = float.Parse(calibxml_degl.Value);
+                resultData.RightEyesValue = float.Parse(calibxml_degl.Value, CultureInfo.InvariantCulture);
             }
 
             return resultData;

@@ -351,11 +351,14 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
         private void EyeTribeClient_CalibrationAborted(object sender, CalibrationEventArgs e)
         {
             // After a successful abort the eye-position panel is shown again. Any other failure
-            // asks the client to abort once more.
+            // asks the client to abort once more. The client raises this off the UI thread.
             if (e.IsSucceeded)
             {
-                EyePositonAdjustPanel.Visibility = Visibility.Visible;
-                CaliblationPanel.Visibility = Visibility.Hidden;
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    EyePositonAdjustPanel.Visibility = Visibility.Visible;
+                    CaliblationPanel.Visibility = Visibility.Hidden;
+                }));
             }
             else
             {

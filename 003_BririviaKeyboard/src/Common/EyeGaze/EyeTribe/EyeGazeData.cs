@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
@@ -16,12 +17,12 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             {
                 // Accepts fractional text but truncates it toward zero. For example, "12.7"
                 // becomes 12. A missing element leaves the value at 0.
-                createdPoint.X = (int)double.Parse(xElement.Value);
+                createdPoint.X = (int)double.Parse(xElement.Value, CultureInfo.InvariantCulture);
             }
             XElement yElement = pointElement.Element("y");
             if (yElement != null)
             {
-                createdPoint.Y = (int)double.Parse(yElement.Value);
+                createdPoint.Y = (int)double.Parse(yElement.Value, CultureInfo.InvariantCulture);
             }
             return createdPoint;
         }
@@ -38,14 +39,14 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             XElement xElement = pointElement.Element("x");
             if (xElement != null)
             {
-                // float.Parse uses the current culture, so decimal separators in the XML must
-                // match it. A missing element leaves the value at 0.
-                createdPoint.X = float.Parse(xElement.Value);
+                // The tracker writes '.' as the decimal separator whatever the machine's culture.
+                // A missing element leaves the value at 0.
+                createdPoint.X = float.Parse(xElement.Value, CultureInfo.InvariantCulture);
             }
             XElement yElement = pointElement.Element("y");
             if (yElement != null)
             {
-                createdPoint.Y = float.Parse(yElement.Value);
+                createdPoint.Y = float.Parse(yElement.Value, CultureInfo.InvariantCulture);
             }
             return createdPoint;
         }
@@ -76,7 +77,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             XElement sizeElement = pupilDataElement.Element("psize");
             if (sizeElement != null)
             {
-                pupilData.Size = float.Parse(sizeElement.Value);
+                pupilData.Size = float.Parse(sizeElement.Value, CultureInfo.InvariantCulture);
             }
 
             XElement positionElement = pupilDataElement.Element("pcenter");
