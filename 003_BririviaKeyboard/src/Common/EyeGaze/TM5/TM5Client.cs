@@ -165,7 +165,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.TM5
             {
                 return null;
             }
-            return new Point(eye.Pupil.x / image.Width, eye.Pupil.y / image.Height);
+            return new Point((double)eye.Pupil.x / image.Width, (double)eye.Pupil.y / image.Height);
         }
 
         /// <summary>
