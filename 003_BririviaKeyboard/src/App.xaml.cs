@@ -379,7 +379,7 @@ namespace Bririvia.Keyboard
                     s_licensed = true;
 
                     var licenseInfo = LicenseData.Load();
-                    if (licenseInfo.LicenseType == LicenseType.WindowsBuildingVersion)
+                    if (licenseInfo.LicenseType == LicenseData.LicenseTypes.WindowsBuildingVersion)
                     {
                         // 表示用のプロダクトIDに登録IDが登録されていない場合、ここでレジストリに登録する
                         using (var userRegistry = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default).CreateSubKey("Software\\Unicorn\\bririviaKeyboard"))

@@ -12,6 +12,8 @@ namespace Bririvia.Keyboard
             // Whatever keyboard was open is closed first, so a failed load below leaves no
             // keyboard open, only the error view.
             CloseKeyboard();
+            // The window's place and size are kept per keyboard, under the SelectedGamePad name.
+            Bririvia.Data.KeyboardLayoutSettingManager.Instance.KeyboardNameForGaze = uri.IsAbsoluteUri ? System.IO.Path.GetFileName(uri.LocalPath) : uri.OriginalString;
 
             // まずファイルをロードしてみる。
             try
@@ -430,7 +432,7 @@ namespace Bririvia.Keyboard
                         // A display file is used only when one is given and the key is not set to
                         // text only.
                         if (!string.IsNullOrWhiteSpace(imageTextKey.DisplayFile)
-                            && imageTextKey.DisplayMode != Data.Keyboard.ImageTextKeyDisplayModes.TextOnly
+                            && imageTextKey.DisplayMode != Data.Keyboard.ImageTextKeyDisplayModes.Text
                             )
                         {
                             // 画像を表示する。

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Bririvia.Data;
 using Bririvia.Data.Keyboard;
-using Bririvia.Data.Setup;
-using Bririvia.Device.Input;
 using Bririvia.Game;
 using Bririvia.Keyboard.Common.EyeGaze;
 

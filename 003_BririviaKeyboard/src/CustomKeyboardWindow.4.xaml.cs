@@ -1,4 +1,3 @@
-using Bririvia.Data.Games;
 using Bririvia.Data.Keyboard;
 using Bririvia.Game;
 using Bririvia.Keyboard.Common.EyeGaze;
@@ -18,7 +17,7 @@ namespace Bririvia.Keyboard
     {
         /// <summary>
         /// Releases the inputs a key holds when gaze or the pointer leaves it. Every listed element
-        /// is sent with value 0, and only OneShot keys send anything here.
+        /// is sent with value 0, and only Manual keys send anything here.
         /// </summary>
         void OnGameKeyOperatorLeave(GameElementKey gameElementKey)
         {
@@ -51,7 +50,7 @@ namespace Bririvia.Keyboard
             {
                 try
                 {
-                    if (gameElementKey.OperateMode == GameKeyOperationModes.OneShot)
+                    if (gameElementKey.OperateMode == GameKeyOperationModes.Manual)
                     {
                         // The service's return value replaces the shared record of operating
                         // elements, so later keys see what it reports as still held.

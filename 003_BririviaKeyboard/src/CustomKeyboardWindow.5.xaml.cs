@@ -24,31 +24,33 @@ namespace Bririvia.Keyboard
                 return;
             }
 			// Maps each held element to its configured value; a repeated element keeps the last
-			// value, and a null OperateElementValues leaves the map empty and genki at None.
+			// value, and a null OperateElementValues leaves the map empty and genki at None. The
+			// element arrays exist only on each platform's key type, so they are read through dynamic.
+			dynamic operateKey = gameElementKey;
 			Dictionary<GameControllerElements,sbyte> tebi = new Dictionary<GameControllerElements, sbyte>();
 			GameControllerElements genki = GameControllerElements.None;
-            for( int i = 0; gameElementKey.OperateElementValues!=null && i < gameElementKey.OperateElementValues.Length; i++){
-				GameControllerElements mambeni = gameElementKey.OperateElementValues[i].Element;
-				// genki accumulates every held element as flags so the ON_OFF case can test them
+            for( int i = 0; operateKey.OperateElementValues!=null && i < operateKey.OperateElementValues.Length; i++){
+				GameControllerElements mambeni = (GameControllerElements)operateKey.OperateElementValues[i].Element;
+				// genki accumulates every held element as flags so the SetOrReset case can test them
 				// all at once.
 				genki |= mambeni;
-				tebi[mambeni] = gameElementKey.OperateElementValues[i].Value;
+				tebi[mambeni] = operateKey.OperateElementValues[i].Value;
 			}
 			Dictionary<GameControllerElements,sbyte> additionalValues = new Dictionary<GameControllerElements, sbyte>();
 			GameControllerElements additionalElements = GameControllerElements.None;
-			for( int i = 0; gameElementKey.AdditionalOperateElementValues!=null && i < gameElementKey.AdditionalOperateElementValues.Length; i++){
-				GameControllerElements mambeni = gameElementKey.AdditionalOperateElementValues[i].Element;
+			for( int i = 0; operateKey.AdditionalOperateElementValues!=null && i < operateKey.AdditionalOperateElementValues.Length; i++){
+				GameControllerElements mambeni = (GameControllerElements)operateKey.AdditionalOperateElementValues[i].Element;
 				additionalElements |= mambeni;
-				additionalValues[mambeni] = gameElementKey.AdditionalOperateElementValues[i].Value;
+				additionalValues[mambeni] = operateKey.AdditionalOperateElementValues[i].Value;
 			}
 			// Nothing is reset unless the key both holds elements and adds extra ones; either list
 			// empty or null skips the call.
 			if( genki != GameControllerElements.None && additionalElements != GameControllerElements.None ){
 				try {
 					switch(gameElementKey.OperateMode){
-						// ON_OFF resets the extra elements only while every held element is still
+						// SetOrReset resets the extra elements only while every held element is still
 						// operating; a partial set leaves them untouched.
-						case GameToggleKeyOperationModes.ON_OFF://オンオフが指定された場合には、追加操作のゲーム要素を非検出にする。
+						case GameToggleKeyOperationModes.SetOrReset://オンオフが指定された場合には、追加操作のゲーム要素を非検出にする。
 							//キーの操作しているゲーム要素がすべて操作中の場合
 							if((CustomKeyboardStates.Instance.OperatingGameElements & genki)==genki){
 								//操作の反映
@@ -58,8 +60,8 @@ namespace Bririvia.Keyboard
 										0);
 							}
 							break;
-						case GameToggleKeyOperationModes.ON_CONTINUE://押下開始が指定された場合には、追加操作のゲーム要素を非検出にする。
-                            // ON_CONTINUE resets the extra elements without checking the held
+						case GameToggleKeyOperationModes.AlwaysChange://押下開始が指定された場合には、追加操作のゲーム要素を非検出にする。
+                            // AlwaysChange resets the extra elements without checking the held
                             // ones.
                             CustomKeyboardStates.Instance.OperatingGameElements =
 									m_gameServiceClient.SetElementValue(

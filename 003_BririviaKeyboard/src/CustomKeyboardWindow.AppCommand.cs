@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Bririvia.Common;
-using Bririvia.Data.Shortcutkey;
 using Bririvia.Data.Keyboard;
 using Bririvia.Game;
 using Bririvia.Keyboard.Common.EyeGaze;
@@ -286,7 +285,7 @@ namespace Bririvia.Keyboard
 				}
 				catch (Exception ex)
 				{
-					this.ApplicationTraceSource.TraceEvent(TraceEventType.Warning, 0, ex.ToString());
+					ApplicationTraceSource.TraceEvent(TraceEventType.Warning, 0, ex.ToString());
 				}
 			}
 		}
@@ -304,7 +303,7 @@ namespace Bririvia.Keyboard
 				}
 				catch (Exception ex)
 				{
-					this.ApplicationTraceSource.TraceEvent(TraceEventType.Warning, 0, ex.ToString());
+					ApplicationTraceSource.TraceEvent(TraceEventType.Warning, 0, ex.ToString());
 				}
 				// The field is cleared even if Uninitialize throws, so a broken client is never
 				// reused and the next InitializeGameClient creates a new one.

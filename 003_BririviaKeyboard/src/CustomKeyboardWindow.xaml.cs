@@ -185,12 +185,12 @@ namespace Bririvia.Keyboard
         /// <summary>
         ///  全体レイアウトを切り替えるトグルボタン辞書。
         /// </summary>
-        Dictionary<string, List<ToggleButton>> m_sameLayoutChangeToggleButtonDictionary;
+        Dictionary<string, List<System.Windows.Controls.Primitives.ToggleButton>> m_sameLayoutChangeToggleButtonDictionary;
 
         /// <summary>
         /// 全体レイアウトを切り替えるトグルボタングループ辞書
         /// </summary>
-        Dictionary<string, List<ToggleButton>> m_layoutChangeToggleButtonGroupDictionary;
+        Dictionary<string, List<System.Windows.Controls.Primitives.ToggleButton>> m_layoutChangeToggleButtonGroupDictionary;
 
         /// <summary>
         /// レイアウト切り替えトグルボタンの状態を更新中かどうか

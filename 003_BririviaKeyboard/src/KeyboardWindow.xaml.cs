@@ -29,26 +29,26 @@ namespace Bririvia.Keyboard
             // The key is read through dynamic, so the element arrays and their fields are resolved
             // only at run time.
             dynamic key = gameElementKey;
-            var operateElementValues = new Dictionary<Game.GameControllerElements, sbyte>();
-            var operatingElements = Game.GameControllerElements.None;
+            var operateElementValues = new Dictionary<Bririvia.Game.GameControllerElements, sbyte>();
+            var operatingElements = Bririvia.Game.GameControllerElements.None;
             // Duplicate elements in the list keep the last value, while every element is OR-ed
             // into the combined mask.
             if (key.OperateElementValues != null)
             {
                 for (int i = 0; i < key.OperateElementValues.Length; i++)
                 {
-                    var element = (Game.GameControllerElements)key.OperateElementValues[i].Element;
+                    var element = (Bririvia.Game.GameControllerElements)key.OperateElementValues[i].Element;
                     operatingElements |= element;
                     operateElementValues[element] = key.OperateElementValues[i].Value;
                 }
             }
-            var additionallyOperateElementValues = new Dictionary<Game.GameControllerElements, sbyte>();
-            var additionallyOperatingElements = Game.GameControllerElements.None;
+            var additionallyOperateElementValues = new Dictionary<Bririvia.Game.GameControllerElements, sbyte>();
+            var additionallyOperatingElements = Bririvia.Game.GameControllerElements.None;
             if (key.AdditionalOperateElementValues != null)
             {
                 for (int i = 0; i < key.AdditionalOperateElementValues.Length; i++)
                 {
-                    var element = (Game.GameControllerElements)key.AdditionalOperateElementValues[i].Element;
+                    var element = (Bririvia.Game.GameControllerElements)key.AdditionalOperateElementValues[i].Element;
                     additionallyOperatingElements |= element;
                     additionallyOperateElementValues[element] = key.AdditionalOperateElementValues[i].Value;
                 }
@@ -91,13 +91,13 @@ namespace Bririvia.Keyboard
                             var updatingElements = (operatingElements & ~operatingNow) | additionallyOperatingElements;
                             // When all key inputs are active and there are no extras, the service
                             // is not called and the state is left unchanged.
-                            if (updatingElements == Game.GameControllerElements.None) { break; }
+                            if (updatingElements == Bririvia.Game.GameControllerElements.None) { break; }
                             // 追加操作があれば合わせてセットする
                             foreach (var additionalSetting in additionallyOperateElementValues)
                             {
                                 operateElementValues[additionalSetting.Key] = additionalSetting.Value;
                             }
-                            List<Game.GameControllerElements> settingElements = new List<Game.GameControllerElements>();
+                            List<Bririvia.Game.GameControllerElements> settingElements = new List<Bririvia.Game.GameControllerElements>();
                             List<sbyte> setValues = new List<sbyte>();
                             foreach (var setting in operateElementValues)
                             {

@@ -523,6 +523,7 @@ namespace Bririvia.Keyboard
             EyeGazeClient.Instance.RomoveClickModeOverrider(this);
             EyeGazeClient.Instance.RomovEyeGazeClickable(this);
             EyeGazeClient.Instance.RomoveExpandDataProvider(this);
+            base.OnClosing(e);
         }
 
         /// <summary>カナ入力を使用しているかどうかを取得、設定します。</summary>
