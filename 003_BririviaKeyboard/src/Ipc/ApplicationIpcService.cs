@@ -53,7 +53,7 @@ namespace Bririvia.Keyboard.Ipc
 
         public void NotifyKeyboardSaved(string name)
         {
-            m_dispatcher.BeginInvoke(new Action(() => KeyboardSaved?.Invoke(name)));
+            m_dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => KeyboardSaved?.Invoke(name)));
         }
     }
 }
