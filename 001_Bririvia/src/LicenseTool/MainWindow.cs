@@ -141,6 +141,33 @@ namespace Bririvia.LicenseTool
 
         private void RegisterOnlineLicense()
         {
+            try
+            {
+                string licenseID = LicenseData.GetLicenseID();
+                if (LicenseServer.Register(this.MailAddressTextBox.Text, this.PasswordTextBox.Password, this.OnlineLicenseKeyInputTextBox.Text, licenseID))
+                {
+                    LicenseData data = new LicenseData();
+                    data.LicenseType = LicenseData.LicenseTypes.OnlineLicense;
+                    data.LicenseID = licenseID;
+                    data.LicenseKey = this.OnlineLicenseKeyInputTextBox.Text;
+                    LicenseData.Save(data);
+
+                    SetLicenseData(data);
+                    this.RegisterLicensePanel.Visibility = Visibility.Collapsed;
+                    this.LicensedPanel.Visibility = Visibility.Visible;
+
+                    MessageBox.Show(this, R.LicenseRegisteredMessage, R.AppName);
+                }
+                else
+                {
+                    MessageBox.Show(R.BadLicenseKey, R.AppName);
+                }
+            }
+            catch (Exception ex)
+            {
+                D.ApplicationTraceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
+                MessageBox.Show(R.LicenseRegistrationError, R.AppName);
+            }
         }
 
         private void RegisterOfflineLicense()
