@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Windows;
 using System.Windows.Controls;
 using Bririvia.Data.Keyboard;
+using Bririvia.Keyboard;
 using System.ComponentModel;
 using System.Threading;
 using System.Runtime.InteropServices;
@@ -80,9 +81,6 @@ namespace Bririvia.KeyboardEditor
             {
                 try
                 {
-                    var shellType = Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8"));
-                    IWshRuntimeLibrary.WshShell shell = (IWshRuntimeLibrary.WshShell)Activator.CreateInstance(shellType);
-
                     // 一時リソースフォルダを作る
                     var trialB = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(path));
                     tempResourceFolder = trialB;
@@ -322,7 +320,7 @@ namespace Bririvia.KeyboardEditor
                         template = (DataTemplate)Resources["Scroll"];
                         break;
 
-                    case EyeConFunctionToggleKeyTypes.EyeInputStop:
+                    case EyeConFunctionToggleKeyTypes.EyeInputSwitch:
                         template = (DataTemplate)Resources["EyeInputSwitch"];
                         break;
 

@@ -1,5 +1,6 @@
 using Bririvia.Data.Keyboard;
 using Bririvia.Game;
+using Bririvia.Keyboard;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,6 +22,36 @@ namespace Bririvia.KeyboardEditor
         private ObservableCollection<ComboInputItem> m_comboInputItemCollection;
         private ComboInputItem m_selectedItem;
         private ControllerInputRecordingServiceClient m_gameServiceClient;
+
+        public GameComboInputsWindow(Type gameElementsEnumType, string comboInputsString)
+        {
+            InitializeComponent();
+
+            m_gameElementsEnumType = gameElementsEnumType;
+            m_comboInputItemCollection = new ObservableCollection<ComboInputItem>();
+            ComboInputItemsControl.ItemsSource = m_comboInputItemCollection;
+            CaptureElementComboBox.EnumType = gameElementsEnumType;
+            AnalogElementComboBox.EnumType = gameElementsEnumType;
+
+            // 既存のコンボ文字列（"要素名:値" と "Wait:ミリ秒" を空白で区切ったもの）を項目にする
+            if (!string.IsNullOrWhiteSpace(comboInputsString))
+            {
+                foreach (string command in comboInputsString.Split(
+                    new char[] { GameComboKey.CommandSeparator }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string[] nameValue = command.Split(GameComboKey.CommandValueSeparator);
+                    if (string.Compare(nameValue[0], GameComboKey.WaitCommandName,
+                        StringComparison.InvariantCulture) == 0)
+                    {
+                        AddComboInputItem(new WaitTimeData() { WaitTime = uint.Parse(nameValue[1]) });
+                    }
+                    else
+                    {
+                        AddComboInputItem(CreateGameControllerElementValue(nameValue[0], sbyte.Parse(nameValue[1])));
+                    }
+                }
+            }
+        }
 
         protected override void OnClosing(CancelEventArgs e)
         {
@@ -111,35 +142,35 @@ namespace Bririvia.KeyboardEditor
             {
                 GameControllerElementValue<NintendoSwitchElements> data =
                     (GameControllerElementValue<NintendoSwitchElements>)instance;
-                data.Element = element;
+                data.Element = (NintendoSwitchElements)element;
                 data.Value = value;
             }
             else if (m_gameElementsEnumType == typeof(PlayStation3Elements))
             {
                 GameControllerElementValue<PlayStation3Elements> data =
                     (GameControllerElementValue<PlayStation3Elements>)instance;
-                data.Element = element;
+                data.Element = (PlayStation3Elements)element;
                 data.Value = value;
             }
             else if (m_gameElementsEnumType == typeof(PlayStation4Elements))
             {
                 GameControllerElementValue<PlayStation4Elements> data =
                     (GameControllerElementValue<PlayStation4Elements>)instance;
-                data.Element = element;
+                data.Element = (PlayStation4Elements)element;
                 data.Value = value;
             }
             else if (m_gameElementsEnumType == typeof(XBox360Elements))
             {
                 GameControllerElementValue<XBox360Elements> data =
                     (GameControllerElementValue<XBox360Elements>)instance;
-                data.Element = element;
+                data.Element = (XBox360Elements)element;
                 data.Value = value;
             }
             else if (m_gameElementsEnumType == typeof(XBoxOneElements))
             {
                 GameControllerElementValue<XBoxOneElements> data =
                     (GameControllerElementValue<XBoxOneElements>)instance;
-                data.Element = element;
+                data.Element = (XBoxOneElements)element;
                 data.Value = value;
             }
 

@@ -14,6 +14,7 @@ using Microsoft.Win32;
 
 using Bririvia.Data.Keyboard;
 using Bririvia.KeyboardEditor.Properties;
+using Bririvia.Keyboard;
 
 using DefinitionConstant = Bririvia.Data.Keyboard.CustomKeyboard;
 

@@ -46,7 +46,9 @@ namespace Bririvia.KeyboardEditor
 							builder.Append(key.ToString() + ", ");
 						}
 					}
-					builder.Remove(builder.Length - 2, 2);
+					// 修飾キーで終わるときは "+"、それ以外は ", " を取り除く
+					int separatorLength	= (builder[builder.Length - 1] == '+') ? 1 : 2;
+					builder.Remove(builder.Length - separatorLength, separatorLength);
 
 					str					= builder.ToString();
 				}
