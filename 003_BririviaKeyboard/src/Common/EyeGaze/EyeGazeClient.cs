@@ -231,8 +231,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
         void ConnectDevice()
         {
-            var screen = MiscHelper.TransformToDevice(new Point(SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight));
-            var screenSize = new Size(screen.X, screen.Y);
+            var screenSize = new Size(Win32Imports.GetSystemMetrics(Win32Imports.SystemMetricValues.SM_CXSCREEN), Win32Imports.GetSystemMetrics(Win32Imports.SystemMetricValues.SM_CYSCREEN));
             var devices = m_device == EyeGazeDevice.None
                 ? new[] { EyeGazeDevice.EyeTribe, EyeGazeDevice.TM5, EyeGazeDevice.Tobii }
                 : new[] { m_device };

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -17,7 +16,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze
     /// </summary>
     internal class GazeOverlayWindow : Window
     {
-        const int GWL_EXSTYLE = -20;
         const int WS_EX_TRANSPARENT = 0x20;
         const int WS_EX_TOOLWINDOW = 0x80;
         const int WS_EX_NOACTIVATE = 0x08000000;
@@ -54,7 +52,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         {
             base.OnSourceInitialized(e);
             var handle = new WindowInteropHelper(this).Handle;
-            SetWindowLong(handle, GWL_EXSTYLE, GetWindowLong(handle, GWL_EXSTYLE) | WS_EX_TRANSPARENT | WS_EX_TOOLWINDOW | WS_EX_NOACTIVATE);
+            Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, Win32Imports.GetWindowLong(handle, Win32Imports.GWL_EXSTYLE) | WS_EX_TRANSPARENT | WS_EX_TOOLWINDOW | WS_EX_NOACTIVATE);
         }
 
         /// <summary>
@@ -180,11 +178,5 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         {
             return new Rect(this.PointFromScreen(screenBounds.TopLeft), this.PointFromScreen(screenBounds.BottomRight));
         }
-
-        [DllImport("user32.dll")]
-        static extern int GetWindowLong(IntPtr hWnd, int nIndex);
-
-        [DllImport("user32.dll")]
-        static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
     }
 }
