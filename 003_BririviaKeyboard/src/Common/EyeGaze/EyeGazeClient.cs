@@ -197,7 +197,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             m_overlay = new GazeOverlayWindow();
             this.GazePointHistoryUpdated += m_overlay.EyeGazeClient_GazePointHistoryUpdated;
             m_processTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(1000.0 / m_gazeDataProcessFrameRate), DispatcherPriority.Input, ProcessTimer_Tick, owner.Dispatcher);
-            ConnectDevice();
+            // 起動が済んでから探す。接続の通知を受ける側（記録）はこの後に登録される
+            owner.Dispatcher.BeginInvoke((Action)OnDeviceChanged, DispatcherPriority.Background);
         }
 
         public void Uninitialize()
