@@ -4,7 +4,7 @@ namespace Bririvia.Data.Keyboard
 {
     /// <summary>
     /// PlayStation 3 のコントローラ要素。各値は Bririvia.Game.GameControllerElements の同じ位置の要素と同じビットです。
-    /// フェイスボタンは位置で対応します（左・下・右・上 = X・A・B・Y のビット）。
+    /// フェイスボタンは位置で対応します（上・右・下・左 = X・A・B・Y のビット。コントローラアダプタの出力 17・18・19・20）。
     /// </summary>
     [Flags]
     public enum PlayStation3Elements : long
@@ -27,10 +27,10 @@ namespace Bririvia.Data.Keyboard
         Down = 0x4000,
         Left = 0x8000,
         Right = 0x10000,
-        Square = 0x20000,
-        Cross = 0x40000,
-        Circle = 0x80000,
-        Triangle = 0x100000,
+        Triangle = 0x20000,
+        Circle = 0x40000,
+        Cross = 0x80000,
+        Square = 0x100000,
         AccX = 0x200000,
         AccY = 0x400000,
         AccZ = 0x800000,
