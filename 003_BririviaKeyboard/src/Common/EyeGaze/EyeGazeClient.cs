@@ -285,10 +285,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             client.ReportEyeData -= Client_ReportEyeData;
             client.ReportConnectionResult -= Client_ReportConnectionResult;
             m_client = null;
-            if (client.ConnectionState != ConnectionStates.Disconnected)
-            {
-                client.Disconnect();
-            }
+            // 切れた後でもデバイスの後始末をする
+            client.Disconnect();
             m_averager.Clear();
         }
 
