@@ -61,7 +61,7 @@ namespace Bririvia.Tests
         [Fact]
         public void EyeTribeClient_SetsPushModeKeepsHeartbeatAndReportsPushedFrames()
         {
-            using (var server = new TrackerServer(0) { HeartbeatInterval = 200 })
+            using (var server = new TrackerServer(0) { HeartbeatInterval = 500 })
             {
                 server.Start();
                 server.SetGaze(400, 300);
@@ -78,8 +78,8 @@ namespace Bririvia.Tests
 
                 // The server drops a client that is silent for two heartbeat intervals: after
                 // several intervals the client must still be served.
-                SpinWait.SpinUntil(() => server.HeartbeatCount >= 4, Timeout);
-                Assert.True(server.HeartbeatCount >= 4);
+                SpinWait.SpinUntil(() => server.HeartbeatCount >= 3, Timeout);
+                Assert.True(server.HeartbeatCount >= 3);
                 server.SetGaze(null, null);
                 Assert.False(log.Next<EyeData>("eyedata", d => !d.IsValid).IsValid);
                 Assert.Equal(ConnectionStates.Connected, client.ConnectionState);

@@ -17,8 +17,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
     /// </summary>
     public class EyeTribeClient : EyeGazeDeviceClient
     {
-        const int ConnectTimeout = 1000;
-
         readonly string m_host;
         readonly int m_port;
         readonly object m_sendLock = new object();
@@ -51,11 +49,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             var tcpClient = new TcpClient();
             try
             {
-                if (!tcpClient.ConnectAsync(m_host, m_port).Wait(ConnectTimeout))
-                {
-                    tcpClient.Close();
-                    return false;
-                }
+                tcpClient.Connect(m_host, m_port);
             }
             catch (Exception ex)
             {
