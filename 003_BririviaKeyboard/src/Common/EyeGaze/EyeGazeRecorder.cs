@@ -93,6 +93,16 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 				MessageBox.Show(MainWindow, global::Bririvia.Keyboard.Properties.Resources.RecordProjectLoadErrorMessage, global::Bririvia.Keyboard.Properties.Resources.ApplicationName);
 			}
 
+			// Starts COM and Media Foundation for camera recording, here on the UI thread.
+			try
+			{
+				VideoCapturer.Instance.Initialize(ApplicationTraceSource.TraceSource);
+			}
+			catch (Exception exc)
+			{
+				ApplicationTraceSource.TraceEvent(TraceEventType.Error, 0, exc.ToString());
+			}
+
 			EyeGazeClient.Instance.ReportConnectionResult += EyeGazeClient_ReportConnectionResult;
 		}
 
@@ -153,7 +163,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 		{
 			try
 			{
-				Key desktopRecordingStartKey = (Key)Settings.Default.DesktopRecordStartKey;
+				Key desktopRecordingStartKey = KeyInterop.KeyFromVirtualKey(Settings.Default.DesktopRecordStartKey);
 
 				// GetAsyncKeyState sets its low bit when the key was pressed since the previous
 				// call. This throwaway call clears that bit so an earlier press of the start key
@@ -170,9 +180,9 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 						// released so that the press used to set it does not start a recording. A
 						// settings value that cannot be cast to Key skips this pass and is read
 						// again.
-						if ((int)desktopRecordingStartKey != Settings.Default.DesktopRecordStartKey)
+						if (KeyInterop.VirtualKeyFromKey(desktopRecordingStartKey) != Settings.Default.DesktopRecordStartKey)
 						{
-							desktopRecordingStartKey = (Key)Settings.Default.DesktopRecordStartKey;
+							desktopRecordingStartKey = KeyInterop.KeyFromVirtualKey(Settings.Default.DesktopRecordStartKey);
 
 							while (Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey(desktopRecordingStartKey)) != 0)
 							{
@@ -234,8 +244,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 					{
 						try
 						{
-							if (Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey((Key)Settings.Default.DesktopRecordStartKey)) == 0 &&
-								Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey((Key)Settings.Default.RecordCancelKey)) == 0)
+							if (Win32Imports.GetAsyncKeyState(Settings.Default.DesktopRecordStartKey) == 0 &&
+								Win32Imports.GetAsyncKeyState(Settings.Default.RecordCancelKey) == 0)
 							{
 								break;
 							}
@@ -450,8 +460,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
 			try
 			{
-				Key desktopRecordingStartKey = (Key)Settings.Default.DesktopRecordStartKey;
-				Key recordCancelKey = (Key)Settings.Default.RecordCancelKey;
+				Key desktopRecordingStartKey = KeyInterop.KeyFromVirtualKey(Settings.Default.DesktopRecordStartKey);
+				Key recordCancelKey = KeyInterop.KeyFromVirtualKey(Settings.Default.RecordCancelKey);
 
 				// Clears the "pressed since last call" bits so that the press that started the
 				// session is not read as a stop.
@@ -467,8 +477,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 				m_screenCaptureThread.Start(Tuple.Create(slideDataFolder, slideDataList));
 
 				// Spins until the capture thread has taken its first screenshot, after any
-				// countdown or camera preparation. The video-error paths also set
-				// m_firstScreenCaptured so this wait ends.
+				// countdown or camera preparation. The video-error paths and the capture thread's
+				// error path also set m_firstScreenCaptured so this wait ends.
 				while (Thread.VolatileRead(ref m_firstScreenCaptured) == 0)
 				{
 				}
@@ -483,18 +493,18 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 						{
 							//キーが変更された場合はキーが離されるまで待つ
 
-							if ((int)desktopRecordingStartKey != Settings.Default.DesktopRecordStartKey)
+							if (KeyInterop.VirtualKeyFromKey(desktopRecordingStartKey) != Settings.Default.DesktopRecordStartKey)
 							{
-								desktopRecordingStartKey = (Key)Settings.Default.DesktopRecordStartKey;
+								desktopRecordingStartKey = KeyInterop.KeyFromVirtualKey(Settings.Default.DesktopRecordStartKey);
 
 								while (Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey(desktopRecordingStartKey)) != 0)
 								{
 								}
 							}
 
-							if ((int)recordCancelKey != Settings.Default.RecordCancelKey)
+							if (KeyInterop.VirtualKeyFromKey(recordCancelKey) != Settings.Default.RecordCancelKey)
 							{
-								recordCancelKey = (Key)Settings.Default.RecordCancelKey;
+								recordCancelKey = KeyInterop.KeyFromVirtualKey(Settings.Default.RecordCancelKey);
 
 								while (Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey(recordCancelKey)) != 0)
 								{
@@ -506,7 +516,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 							continue;
 						}
 
-						int keyState = Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey((Key)Settings.Default.DesktopRecordStartKey));
+						int keyState = Win32Imports.GetAsyncKeyState(Settings.Default.DesktopRecordStartKey);
 
 						// Only a press since the last poll stops the session (low bit set). A key
 						// that is merely still held from before does not. Cancel, by contrast,
@@ -516,7 +526,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 							//記録終了
 							break;
 						}
-						else if (Win32Imports.GetAsyncKeyState(KeyInterop.VirtualKeyFromKey((Key)Settings.Default.RecordCancelKey)) != 0)
+						else if (Win32Imports.GetAsyncKeyState(Settings.Default.RecordCancelKey) != 0)
 						{
 							canceled = true;
 							break;
@@ -753,7 +763,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 		/// Runs on its own thread. It shows the camera preparation and countdown on the dispatcher,
 		/// then saves a full-screen JPEG every DesktopCaptureSpan ms into baseFolderPath until
 		/// m_stopScreenCaptureThread is set. Any exception sets m_screenCaptureThreadErrorAborted,
-		/// which ends the session as aborted.
+		/// which ends the session as aborted, and m_firstScreenCaptured, which RecordData waits for.
 		/// </summary>
 		void ScreenCaptureThreadProc(object arg)
 		{
@@ -947,6 +957,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 			catch (Exception exc)
 			{
 				Thread.VolatileWrite(ref m_screenCaptureThreadErrorAborted, 1);
+				Thread.VolatileWrite(ref m_firstScreenCaptured, 1);
 				ApplicationTraceSource.TraceEvent(TraceEventType.Error, 0, exc.ToString());
 			}
 		}
