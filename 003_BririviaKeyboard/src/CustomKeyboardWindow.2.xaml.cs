@@ -445,6 +445,7 @@ namespace Bririvia.Keyboard
                             // 動画や動的ワードアートのプレビュー用静止画を作る。
                             else
                             {
+                                LoadKeyButtonImageAsync(imageTextKey.DisplayFile, keyButton, new System.Windows.Size(keyButtonSize.Width * keyButton.ColumnSpan, keyButtonSize.Height * keyButton.RowSpan));
                                 // All three movie play modes attach the same focus and mouse
                                 // handlers; any other mode attaches none.
                                 switch (keyLayout.MovieKeyPlayMode)

@@ -144,8 +144,8 @@ namespace Bririvia.Keyboard
 					{
 						var imageKey = (IImageTextKey)frameworkElement.DataContext;
 						// Only keys that show a non-image file (a movie) in a non-text mode carry
-						// the movie hover handlers, and only in the click play modes listed below;
-						// other play modes remove nothing here.
+						// the movie hover handlers, and only in the play modes listed below, the
+						// ones InitializeKeyboard attaches them for; other play modes remove nothing.
 						if (!string.IsNullOrWhiteSpace(imageKey.DisplayFile) &&
 							(imageKey.DisplayMode != ImageTextKeyDisplayModes.Text) &&
 							(imageKey.DisplayFileType != FileTypes.Image))
@@ -155,9 +155,9 @@ namespace Bririvia.Keyboard
 							var moviePlayMode = ((KeyLayout)keyLayoutGrid.Tag).MovieKeyPlayMode;
 							switch (moviePlayMode)
 							{
-								case MovieKeyPlayModes.Click:
-								case MovieKeyPlayModes.ClickInCurrentKeyLayout:
-								case MovieKeyPlayModes.ClickInKeyboard:
+								case MovieKeyPlayModes.Immediately:
+								case MovieKeyPlayModes.ShowPreview:
+								case MovieKeyPlayModes.PlayByMouseOver:
 									if (dependencyObject is EyeGazeButton)
 									{
 										var gazeButton = (EyeGazeButton)dependencyObject;
@@ -217,6 +217,7 @@ namespace Bririvia.Keyboard
 			m_imageDictionary.Clear();
 			m_imageKeyButtonDictionary.Clear();
 			m_imageLoader.ClearLoadingQueue();
+			m_movieImageLoader.ClearLoadingQueue();
 			KeyLayoutGrid.Children.Clear();
 			m_keyboard = null;
         }

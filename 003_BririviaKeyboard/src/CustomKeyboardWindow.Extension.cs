@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using Bririvia.Common;
 using Bririvia.Data;
@@ -10,6 +11,7 @@ using Bririvia.Data.Keyboard;
 using Bririvia.Game;
 using Bririvia.Keyboard.Ipc;
 using Bririvia.Keyboard.Properties;
+using ToggleButton = System.Windows.Controls.Primitives.ToggleButton;
 
 namespace Bririvia.Keyboard
 {
@@ -37,6 +39,10 @@ namespace Bririvia.Keyboard
             InitializeEyeGazeRecorder();
             RegisterShortcutKey();
             SetWindowMoveModePanel(MoveModePanel);
+            // 設定・最小化・校正・レイアウト切り替えキーと、クリックで再生する動画キー
+            KeyLayoutGrid.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(KeyButton_Click));
+            KeyLayoutGrid.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(LayoutChangeToggleButton_CheckedChanged));
+            KeyLayoutGrid.AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(LayoutChangeToggleButton_CheckedChanged));
 
             ApplicationIpcService.Instance.KeyboardSaved += ApplicationIpcService_KeyboardSaved;
             Loaded += CustomKeyboardWindow_Loaded;
@@ -65,6 +71,7 @@ namespace Bririvia.Keyboard
                 m_usbIoClient = null;
             }
             m_imageLoader.Dispose();
+            m_movieImageLoader.Dispose();
 
             KeyboardLayoutSettingManager.Instance.Save();
             Settings.Default.Save();
@@ -77,7 +84,7 @@ namespace Bririvia.Keyboard
         {
             if (string.Compare(name, Settings.Default.SelectedGamePad, StringComparison.CurrentCultureIgnoreCase) == 0)
             {
-                InitializeKeyboard(GetKeyboardFileUri(Settings.Default.SelectedGamePad));
+                ChangeKeyboard(Settings.Default.SelectedGamePad);
             }
         }
 
@@ -142,7 +149,7 @@ namespace Bririvia.Keyboard
             {
                 keys = new List<KeyButton>();
                 m_imageKeyButtonDictionary[displayFile] = keys;
-                m_imageLoader.LoadImageAsync(displayFile, size);
+                LoadKeyImageAsync((IImageTextKey)key, size);
             }
             keys.Add(key);
 
@@ -150,6 +157,21 @@ namespace Bririvia.Keyboard
             if (m_imageDictionary.TryGetValue(displayFile, out image))
             {
                 ((IImageTextKey)key).Image = image;
+            }
+        }
+
+        /// <summary>
+        /// 画像は ImageLoader で、動画はその最初の画面を MovieImageLoader で読み込みます。
+        /// </summary>
+        private void LoadKeyImageAsync(IImageTextKey key, Size size)
+        {
+            if (key.DisplayFileType == FileTypes.Image)
+            {
+                m_imageLoader.LoadImageAsync(key.DisplayFile, size);
+            }
+            else
+            {
+                m_movieImageLoader.LoadImageAsync(key.DisplayFile, size);
             }
         }
 
@@ -191,6 +213,8 @@ namespace Bririvia.Keyboard
                 }
             }
             m_updatingLayoutChangeToggleButtonState = false;
+
+            PlayKeyMoviesImmediately(keyLayout);
         }
 
         /// <summary>
@@ -203,7 +227,7 @@ namespace Bririvia.Keyboard
                 var imageTextKey = keyButton as IImageTextKey;
                 if (imageTextKey != null && imageTextKey.DisplayFile != null && m_imageKeyButtonDictionary.ContainsKey(imageTextKey.DisplayFile))
                 {
-                    m_imageLoader.LoadImageAsync(imageTextKey.DisplayFile, new Size(
+                    LoadKeyImageAsync(imageTextKey, new Size(
                         e.NewSize.Width / m_currentKeyLayout.Columns * keyButton.ColumnSpan,
                         e.NewSize.Height / m_currentKeyLayout.Rows * keyButton.RowSpan));
                 }
@@ -219,17 +243,11 @@ namespace Bririvia.Keyboard
             {
                 foreach (var moviePlayer in m_moviePlayerList)
                 {
-                    moviePlayer.Stop();
-                    moviePlayer.Close();
+                    CloseKeyMovie(moviePlayer);
                 }
                 m_moviePlayerList.Clear();
             }
-            if (m_exclusiveMoviePlayer != null)
-            {
-                m_exclusiveMoviePlayer.Stop();
-                m_exclusiveMoviePlayer.Close();
-                m_exclusiveMoviePlayer = null;
-            }
+            CloseExclusiveKeyMovie();
         }
 
         /// <summary>

@@ -321,6 +321,9 @@ namespace Bririvia.Keyboard
             // The handler is attached before any layout is loaded, so images requested while the
             // keyboard is being built are not missed.
             m_imageLoader.ImageLoaded += new EventHandler<ImageLoadedEventArgs>(ImageLoader_ImageLoaded);
+            // Movie keys show the movie's first frame, made by this loader and handled like an image.
+            m_movieImageLoader = new MovieImageLoader(MoviePreviewElement);
+            m_movieImageLoader.ImageLoaded += new EventHandler<ImageLoadedEventArgs>(ImageLoader_ImageLoaded);
             // Image keys are compared without case, so names that differ only in letter case share
             // one cached bitmap.
             m_imageDictionary = new Dictionary<string, BitmapSource>(StringComparer.CurrentCultureIgnoreCase);

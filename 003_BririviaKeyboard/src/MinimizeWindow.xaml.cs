@@ -1,0 +1,42 @@
+using System;
+using System.Windows;
+using System.Windows.Interop;
+using Bririvia.Keyboard.Common;
+
+namespace Bririvia.Keyboard
+{
+    /// <summary>
+    /// キーボードを隠している間に表示する小さなウィンドウ
+    /// </summary>
+    public partial class MinimizeWindow : Window
+    {
+        public MinimizeWindow()
+        {
+            InitializeComponent();
+
+            // 作業領域の右下に表示する
+            var workArea = SystemParameters.WorkArea;
+            Left = workArea.Right - Width;
+            Top = workArea.Bottom - Height;
+        }
+
+        /// <summary>
+        /// キーボードを元に戻す操作をしたときに発生します。
+        /// </summary>
+        public event EventHandler Normalize;
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            // キーボードと同じく、押してもゲームからフォーカスを奪わない (WS_EX_NOACTIVATE)
+            var handle = new WindowInteropHelper(this).Handle;
+            var exStyle = Win32Imports.GetWindowLong(handle, Win32Imports.GWL_EXSTYLE);
+            Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, exStyle | 0x08000000);
+            base.OnSourceInitialized(e);
+        }
+
+        private void NormalizeButton_Click(object sender, RoutedEventArgs e)
+        {
+            Normalize?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
