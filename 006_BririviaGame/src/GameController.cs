@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Bririvia.Keyboard;
 
 namespace Bririvia.Game {
 	/// <summary>
@@ -235,7 +236,7 @@ namespace Bririvia.Game {
 			DateTime[] pressStartTimeArray = new DateTime[ TitanOneDevice.GCAPI_OUTPUT_TOTAL ];
 			DateTime[] releaseStartTimeArray = new DateTime[ TitanOneDevice.GCAPI_OUTPUT_TOTAL ];
 			List<GemeControllerOutput> controllerOutputList = new List<GemeControllerOutput>();
-			GameControllerElements[] gameControllerElementArray = ( GameControllerElements[] ) Enum.GetValues( typeof( GameControllerElements ) );
+			GameControllerElements[] gameControllerElementArray = this.GetControllerElements( ~GameControllerElements.None ).ToArray();
 			DateTime? recordStartTime = null;
 			TitanOneDevice.ControllerInput[] previousControllerInputs = null;
 
@@ -572,7 +573,7 @@ namespace Bririvia.Game {
 		public GameControllerElements ExecuteCombo( ComboData[] comboInputs ) {
 			DateTime currentTime = DateTime.Now;
 			foreach ( ComboData comboInput in comboInputs ) {
-				for ( int elementIndex = 0; elementIndex < comboInput.TargetElements.Length; ++elementIndex ) {
+				for ( int elementIndex = 0; elementIndex < ( comboInput.TargetElements?.Length ?? 0 ); ++elementIndex ) {
 					DateTime executeTime = this.GetOperationStartAvailableTime( comboInput.TargetElements[ elementIndex ], comboInput.Values[ elementIndex ] );
 					if ( currentTime < executeTime ) {
 						currentTime = executeTime;
@@ -581,7 +582,7 @@ namespace Bririvia.Game {
 			}
 			foreach ( ComboData comboInput in comboInputs ) {
 				currentTime = currentTime.AddMilliseconds( comboInput.WaitTime );
-				for ( int elementIndex = 0; elementIndex < comboInput.TargetElements.Length; ++elementIndex ) {
+				for ( int elementIndex = 0; elementIndex < ( comboInput.TargetElements?.Length ?? 0 ); ++elementIndex ) {
 					this.AddElementOperation( comboInput.TargetElements[ elementIndex ], comboInput.Values[ elementIndex ], currentTime );
 				}
 			}
@@ -680,14 +681,14 @@ namespace Bririvia.Game {
 		/// </summary>
 		private void AddComboElementOperation( UInt32 comboID, ComboData comboData, UInt32 additionalWaitTime ) {
 			DateTime executeTime = DateTime.Now.AddMilliseconds( comboData.WaitTime + additionalWaitTime );
-			for ( int elementIndex = 0; elementIndex < comboData.TargetElements.Length; ++elementIndex ) {
+			for ( int elementIndex = 0; elementIndex < ( comboData.TargetElements?.Length ?? 0 ); ++elementIndex ) {
 				DateTime elementExecuteTime = this.GetOperationStartAvailableTime( comboData.TargetElements[ elementIndex ], comboData.Values[ elementIndex ] );
 				if ( executeTime < elementExecuteTime ) {
 					executeTime = elementExecuteTime;
 				}
 			}
 
-			for ( int elementIndex = 0; elementIndex < comboData.TargetElements.Length; ++elementIndex ) {
+			for ( int elementIndex = 0; elementIndex < ( comboData.TargetElements?.Length ?? 0 ); ++elementIndex ) {
 				this.AddElementOperation( comboData.TargetElements[ elementIndex ], comboData.Values[ elementIndex ], executeTime );
 			}
 
@@ -697,14 +698,14 @@ namespace Bririvia.Game {
 		}
 
 		/// <summary>
-		/// Splits a flag mask into each defined enum value, other than None, whose bits are all in
-		/// the mask. Returning an array means repeated enumeration by callers gives the same
+		/// Splits a flag mask into each defined enum value, other than None and the AnalogElements
+		/// mask, whose bits are all in the mask. Returning an array means repeated enumeration by callers gives the same
 		/// sequence.
 		/// </summary>
 		private IEnumerable<GameControllerElements> GetControllerElements( GameControllerElements targetElements ) {
 			List<GameControllerElements> controllerElements = new List<GameControllerElements>();
 			foreach ( GameControllerElements element in Enum.GetValues( typeof( GameControllerElements ) ) ) {
-				if ( ( element != GameControllerElements.None ) && ( ( targetElements & element ) == element ) ) {
+				if ( ( element != GameControllerElements.None ) && ( element != GameControllerElements.AnalogElements ) && ( ( targetElements & element ) == element ) ) {
 					controllerElements.Add( element );
 				}
 			}
@@ -901,7 +902,7 @@ namespace Bririvia.Game {
 			int outputIndex = 0;
 			switch ( element ) {
 			case GameControllerElements.Home: outputIndex = 0; break;
-			case GameControllerElements.Back: outputIndex = 1; break;
+			case GameControllerElements.Select: outputIndex = 1; break;
 			case GameControllerElements.Start: outputIndex = 2; break;
 			case GameControllerElements.R: outputIndex = 3; break;
 			case GameControllerElements.RightTrigger: outputIndex = 4; break;
