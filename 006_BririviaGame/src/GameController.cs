@@ -699,8 +699,8 @@ namespace Bririvia.Game {
 
 		/// <summary>
 		/// Splits a flag mask into each defined enum value, other than None and the AnalogElements
-		/// mask, whose bits are all in the mask. Returning an array means repeated enumeration by callers gives the same
-		/// sequence.
+		/// mask, whose bits are all in the mask. Returning an array means repeated enumeration by
+		/// callers gives the same sequence.
 		/// </summary>
 		private IEnumerable<GameControllerElements> GetControllerElements( GameControllerElements targetElements ) {
 			List<GameControllerElements> controllerElements = new List<GameControllerElements>();
