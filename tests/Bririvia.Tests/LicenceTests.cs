@@ -1,3 +1,4 @@
+extern alias keyboard;
 extern alias LicenseToolGM;
 
 using System;
@@ -5,8 +6,8 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using Bririvia.Keyboard;
-using Bririvia.Keyboard.Common;
+using keyboard::Bririvia.Keyboard;
+using keyboard::Bririvia.Keyboard.Common;
 using Microsoft.Win32;
 using Xunit;
 using LicenseData = LicenseToolGM::Bririvia.LicenseTool.LicenseData;
