@@ -10,10 +10,12 @@ namespace Bririvia.Game
     {
         private static void Main()
         {
+            // The keyboard keeps one session for its whole life: it must not end when the keys rest.
+            NetNamedPipeBinding binding = new NetNamedPipeBinding() { ReceiveTimeout = TimeSpan.MaxValue };
             ServiceHost lansaRiaHost = new ServiceHost(typeof(LansaRiaService), new Uri(BriviLioWCFServiceAddress.BaseAddress));
-            lansaRiaHost.AddServiceEndpoint(typeof(ILansaRia), new NetNamedPipeBinding(), BriviLioWCFServiceAddress.ServiceAddress);
+            lansaRiaHost.AddServiceEndpoint(typeof(ILansaRia), binding, BriviLioWCFServiceAddress.ServiceAddress);
             ServiceHost recordingHost = new ServiceHost(typeof(ControllerInputRecordingService), new Uri(BriviLioWCFServiceAddress.BaseAddress));
-            recordingHost.AddServiceEndpoint(typeof(IControllerInputRecordingService), new NetNamedPipeBinding(), BriviLioWCFServiceAddress.ControllerInputRecordingServiceAddress);
+            recordingHost.AddServiceEndpoint(typeof(IControllerInputRecordingService), binding, BriviLioWCFServiceAddress.ControllerInputRecordingServiceAddress);
             lansaRiaHost.Open();
             recordingHost.Open();
 

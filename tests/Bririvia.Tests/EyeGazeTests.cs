@@ -283,7 +283,7 @@ namespace Bririvia.Tests
             Assert.Equal(new Point(120, 300), adjuster.AdjustGazePoint(new Point(100, 300)));
             Assert.Equal(new Point(510, 300), adjuster.AdjustGazePoint(new Point(500, 300)));
             Assert.Equal(new Point(1300, 300), adjuster.AdjustGazePoint(new Point(1300, 300)));
-            Assert.Equal(new Point(20, 0), adjuster.AdjustGazePoint(new Point(0, -50)));
+            Assert.Equal(new Point(20, -50), adjuster.AdjustGazePoint(new Point(0, -50)));
         }
     }
 }

@@ -19,7 +19,8 @@ namespace Bririvia.Game
         public ControllerInputRecordingServiceClient()
         {
             ChannelFactory<IControllerInputRecordingService> pipeFactory =
-              new ChannelFactory<IControllerInputRecordingService>(new NetNamedPipeBinding(),
+              // 記録した入力は長くなるので、受け取るメッセージの大きさを制限しない
+              new ChannelFactory<IControllerInputRecordingService>(new NetNamedPipeBinding() { MaxReceivedMessageSize = int.MaxValue },
               new EndpointAddress(BriviLioWCFServiceAddress.AbsoluteControllerInputRecordingServiceAddress));
 
             this.m_service = pipeFactory.CreateChannel();

@@ -197,8 +197,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             m_overlay = new GazeOverlayWindow();
             this.GazePointHistoryUpdated += m_overlay.EyeGazeClient_GazePointHistoryUpdated;
             m_processTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(1000.0 / m_gazeDataProcessFrameRate), DispatcherPriority.Input, ProcessTimer_Tick, owner.Dispatcher);
-            // 起動が済んでから探す。接続の通知を受ける側（記録）はこの後に登録される
-            owner.Dispatcher.BeginInvoke((Action)OnDeviceChanged, DispatcherPriority.Background);
+            // デバイスはウィンドウの OnDeviceChanged が起動後に探させる（接続の通知を受ける記録はその前に登録される）
         }
 
         public void Uninitialize()
@@ -297,6 +296,11 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
         void Client_ReportConnectionResult(object sender, ReportConnectionResultEventArgs e)
         {
+            if (e.ConnectionState != ConnectionStates.Connected)
+            {
+                // トラッカーが外れた後の古い視線でクリックし続けない
+                m_averager.Clear();
+            }
             if (e.ConnectionState == ConnectionStates.Disconnected)
             {
                 // 切れたクライアントは UI スレッドで手放す（次のデバイス変更で探し直す）
@@ -480,12 +484,13 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             else if (this.MouseOperationMode && this.IsMouseOperationEnabled)
             {
                 MouseClick(button, clickMode, point);
+                // キーボードの外でクリックした位置（キーボードの自動配置はここを避ける）
+                this.LastClickPoint = point;
             }
             else
             {
                 return;
             }
-            this.LastClickPoint = point;
             PlayClickSound();
         }
 
@@ -550,9 +555,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             }
             else if (tobii != null)
             {
-                this.IsEyeInputEnabled = false;
-                await tobii.LaunchEyeTrackingSettings();
-                this.IsEyeInputEnabled = isEyeInputEnabled;
+                (m_owner as CustomKeyboardWindow)?.LaunchTobiiSettingApp();
             }
         }
 

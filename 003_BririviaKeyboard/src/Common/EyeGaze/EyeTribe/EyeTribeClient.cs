@@ -67,9 +67,9 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             m_receiveThread.Start();
 
             SetConnectionState(ConnectionStates.Connecting);
+            m_heartbeatTimer = new Timer(state => Send(new EyeTribeRequestData() { category = "heartbeat" }), null, 3000, 3000);
             Send("tracker", "set", new PushRequestData() { push = true, version = 1 });
             Send("tracker", "get", new[] { "heartbeatinterval", "trackerstate" });
-            m_heartbeatTimer = new Timer(state => Send(new EyeTribeRequestData() { category = "heartbeat" }), null, 3000, 3000);
             return true;
         }
 

@@ -18,7 +18,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
         double[] m_columns;
         double[] m_rows;
         Vector[,] m_offsets;
-        Size m_screenSize;
 
         public static GazePointAdjuster Instance
         {
@@ -61,13 +60,12 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                             : new Vector();
                     }
                 }
-                m_screenSize = screenSize;
                 m_offsets = offsets;
             }
         }
 
         /// <summary>
-        /// 視線位置を補正します。格子の外側では端のずれを使い、結果は画面内に収めます。
+        /// 視線位置を補正します。格子の外側では端のずれを使います。
         /// </summary>
         public Point AdjustGazePoint(Point point)
         {
@@ -86,8 +84,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                 Vector top = m_offsets[row, column] * (1 - tx) + m_offsets[row, column2] * tx;
                 Vector bottom = m_offsets[row2, column] * (1 - tx) + m_offsets[row2, column2] * tx;
                 Point adjusted = point + (top * (1 - ty) + bottom * ty);
-                adjusted.X = Math.Max(0, Math.Min(m_screenSize.Width, adjusted.X));
-                adjusted.Y = Math.Max(0, Math.Min(m_screenSize.Height, adjusted.Y));
                 return adjusted;
             }
         }
