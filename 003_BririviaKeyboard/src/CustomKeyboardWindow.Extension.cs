@@ -180,6 +180,11 @@ namespace Bririvia.Keyboard
         /// </summary>
         private void ChangeKeyLayout(KeyLayout keyLayout)
         {
+            if (m_currentAnalogStick != null)
+            {
+                // 隠れるレイアウトのスティックは中立に戻す
+                m_currentAnalogStick.IsChecked = false;
+            }
             if (m_currentKeyLayout != null)
             {
                 var currentGrid = m_keyLayoutDictionary[m_currentKeyLayout.Name];

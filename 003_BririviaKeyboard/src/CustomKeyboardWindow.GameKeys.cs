@@ -285,7 +285,8 @@ namespace Bririvia.Keyboard
         /// </summary>
         public void OnEyeGazePoint(Point screenPoint)
         {
-            if (m_currentAnalogStick != null)
+            // キーボードを隠している間は傾けない
+            if (m_currentAnalogStick != null && m_currentAnalogStick.IsVisible)
             {
                 OperateAnalogStick(m_currentAnalogStick, m_currentAnalogStick.PointFromScreen(screenPoint));
             }

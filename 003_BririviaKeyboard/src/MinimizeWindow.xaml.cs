@@ -2,13 +2,14 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using Bririvia.Keyboard.Common;
+using Bririvia.Keyboard.Common.EyeGaze;
 
 namespace Bririvia.Keyboard
 {
     /// <summary>
-    /// キーボードを隠している間に表示する小さなウィンドウ
+    /// キーボードを隠している間に表示する小さなウィンドウ。視線でも押せます。
     /// </summary>
-    public partial class MinimizeWindow : Window
+    public partial class MinimizeWindow : Window, IEyeGazeClickable
     {
         public MinimizeWindow()
         {
@@ -32,6 +33,33 @@ namespace Bririvia.Keyboard
             var exStyle = Win32Imports.GetWindowLong(handle, Win32Imports.GWL_EXSTYLE);
             Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, exStyle | 0x08000000);
             base.OnSourceInitialized(e);
+            EyeGazeClient.Instance.AddEyeGazeClickable(this);
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            EyeGazeClient.Instance.RomovEyeGazeClickable(this);
+            base.OnClosed(e);
+        }
+
+        public bool CanClick(Point point, bool isScrollMode)
+        {
+            return NormalizeButton.ScreenBounds.Contains(point);
+        }
+
+        public bool CanInvokeClick(Point point, bool isScrollMode)
+        {
+            return CanClick(point, isScrollMode);
+        }
+
+        public IEyeGazeFocusableControl GetFocusableControl(Point point)
+        {
+            return CanClick(point, false) ? NormalizeButton : null;
+        }
+
+        public void InvokeClick(MouseButtons button, ClickModes clickMode, Point point)
+        {
+            Normalize?.Invoke(this, EventArgs.Empty);
         }
 
         private void NormalizeButton_Click(object sender, RoutedEventArgs e)

@@ -139,7 +139,7 @@ namespace Bririvia.Keyboard
             if (selectedGamePad != null && selectedGamePad != Settings.Default.SelectedGamePad)
             {
                 m_owner.ChangeKeyboard(selectedGamePad);
-                // 読み込めないキーボードは最初のプリセットに戻っている
+                // ファイルが見つからないキーボードは最初のプリセットに戻っている
                 KeyboardComboBox.SelectedValue = Settings.Default.SelectedGamePad;
                 ShowKeyboardLayoutSetting();
             }

@@ -235,7 +235,7 @@ namespace Bririvia.Tests
         }
 
         [Fact]
-        public void GazeDwellTimer_DoesNotClickWhatCannotBeClickedNorRepeatWithoutRepeatTime()
+        public void GazeDwellTimer_DoesNotClickWhatCannotBeClickedNorRepeatWithoutRepeatTimeOrOnAToggle()
         {
             var dwell = new GazeDwellTimer() { StartTime = 0, ClickTime = 100, RepeatTime = 0 };
             var key = new object();
@@ -245,6 +245,13 @@ namespace Bririvia.Tests
             Assert.Equal(GazeDwellEvents.Click, dwell.Update(key, true, t0.AddMilliseconds(600)));
             Assert.Equal(GazeDwellEvents.None, dwell.Update(key, true, t0.AddMilliseconds(5000)));
             Assert.Null(dwell.GetProgress(t0.AddMilliseconds(5000)));
+
+            // A toggle (check box, analog stick) is clicked once however long it is looked at.
+            dwell.RepeatTime = 300;
+            var toggle = new object();
+            Assert.Equal(GazeDwellEvents.FocusChanged, dwell.Update(toggle, true, t0, false));
+            Assert.Equal(GazeDwellEvents.Click, dwell.Update(toggle, true, t0.AddMilliseconds(100), false));
+            Assert.Equal(GazeDwellEvents.None, dwell.Update(toggle, true, t0.AddMilliseconds(5000), false));
         }
 
         [Fact]

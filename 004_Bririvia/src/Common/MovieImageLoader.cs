@@ -226,9 +226,10 @@ namespace Bririvia.Common
                         DispatcherPriority.Normal,
                         (Action)delegate
                         {
-                            // When the movie failed to open, nothing is captured and image stays
-                            // null.
-                            if (m_mediaOpened)
+                            // When the movie failed to open, or the control has no size to
+                            // render (no video, or not laid out), nothing is captured and image
+                            // stays null.
+                            if (m_mediaOpened && m_moviePreviewControl.ActualWidth >= 1 && m_moviePreviewControl.ActualHeight >= 1)
                             {
                                 // Sized from the control's current layout at 96 DPI, one pixel per
                                 // device-independent unit; the MediaOpened handler forced a layout

@@ -397,7 +397,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         void UpdateDwell(object target, IEyeGazeFocusableControl control, Rect? bounds, DateTime now)
         {
             bool canClick = target != null && !this.ClickByMouse && (control == null || control.CanClick);
-            switch (m_dwellTimer.Update(target, canClick, now))
+            // チェックボックスやアナログスティックは見続けてもオンとオフを繰り返さない
+            switch (m_dwellTimer.Update(target, canClick, now, !(control is System.Windows.Controls.Primitives.ToggleButton)))
             {
                 case GazeDwellEvents.FocusChanged:
                     SetFocusedControl(control);

@@ -4,7 +4,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 {
     /// <summary>
     /// 注視クリックの時間を計ります。対象を見始めてから開始時間とクリック時間が過ぎるとクリックし、
-    /// 見続ける間はリピート時間ごとに繰り返します（リピート時間が 0 なら繰り返しません）。
+    /// 見続ける間はリピート時間ごとに繰り返します（リピート時間が 0 か、繰り返せない対象なら繰り返しません）。
     /// 視線が対象から外れると取り消します。時刻は呼び出し側が渡します。
     /// </summary>
     internal class GazeDwellTimer
@@ -30,8 +30,9 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         /// <param name="target">視線の下の対象。無いときは null。</param>
         /// <param name="canClick">対象がクリックを受けるかどうか。</param>
         /// <param name="now">現在の時刻。</param>
+        /// <param name="canRepeat">見続ける間クリックを繰り返すかどうか（オンとオフを切り替える対象は繰り返さない）。</param>
         /// <returns>対象が変わったとき FocusChanged、クリックする時刻になったとき Click。</returns>
-        public GazeDwellEvents Update(object target, bool canClick, DateTime now)
+        public GazeDwellEvents Update(object target, bool canClick, DateTime now, bool canRepeat = true)
         {
             if (!Equals(target, this.Target))
             {
@@ -43,7 +44,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             if (target != null && canClick && now >= m_nextClick)
             {
                 m_countStart = now;
-                m_nextClick = this.RepeatTime > 0 ? now.AddMilliseconds(this.RepeatTime) : DateTime.MaxValue;
+                m_nextClick = canRepeat && this.RepeatTime > 0 ? now.AddMilliseconds(this.RepeatTime) : DateTime.MaxValue;
                 return GazeDwellEvents.Click;
             }
             return GazeDwellEvents.None;
