@@ -443,6 +443,11 @@ namespace Bririvia.Keyboard
                 m_minimizeWindow.Closed += this.MinimizeWindow_Closed;
                 m_minimizeWindow.Show();
             }
+            if (m_currentAnalogStick != null)
+            {
+                // Gaze no longer moves the stick while the keyboard is hidden, so it is let go.
+                m_currentAnalogStick.IsChecked = false;
+            }
             this.HideKeyboard();
         }
 

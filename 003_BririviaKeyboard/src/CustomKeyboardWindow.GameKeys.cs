@@ -144,7 +144,7 @@ namespace Bririvia.Keyboard
         }
 
         /// <summary>
-        /// 登録したリピートコンボをゲームサービスから削除します。
+        /// 登録したリピートコンボを止めて (各要素はコンボの最後の値になる)、ゲームサービスから削除します。
         /// </summary>
         private void UnregisterRepeatCombos()
         {
@@ -158,6 +158,7 @@ namespace Bririvia.Keyboard
                 {
                     foreach (var comboID in m_repeatComboDictionary.Values)
                     {
+                        m_gameServiceClient.StopRepeatCombo(comboID);
                         m_gameServiceClient.UnregisterRepeatCombo(comboID);
                     }
                 }

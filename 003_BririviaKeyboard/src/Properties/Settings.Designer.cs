@@ -431,14 +431,5 @@ namespace Bririvia.Keyboard.Properties {
                 this["DesktopCaptureQuality"] = value;
             }
         }
-
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("localhost:6555")]
-        public string EyeTribeServerAddress {
-            get {
-                return ((string)(this["EyeTribeServerAddress"]));
-            }
-        }
     }
 }

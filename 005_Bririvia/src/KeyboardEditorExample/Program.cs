@@ -40,7 +40,8 @@ namespace Bririvia.KeyboardEditor.Example
                 return 2;
             }
 
-            string path = Path.GetFullPath(args[1]);
+            // ファイル名だけならキーボードアプリのキーボードフォルダーのファイル（アプリに知らせるのはファイル名だけ）
+            string path = Path.GetFullPath(Path.GetFileName(args[1]) == args[1] ? Path.Combine(CustomKeyboard.GetFolderPath(), args[1]) : args[1]);
             CustomKeyboard keyboard = CustomKeyboard.Load(path);
 
             // 編集画面に入るためのロックパスワード

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Media;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
@@ -12,21 +11,17 @@ using System.Windows.Threading;
 using Bririvia.Keyboard.Common.EyeGaze.EyeTribe;
 using Bririvia.Keyboard.Common.EyeGaze.TM5;
 using Bririvia.Keyboard.Common.EyeGaze.Tobii;
-using Bririvia.Keyboard.Properties;
 
 namespace Bririvia.Keyboard.Common.EyeGaze
 {
     /// <summary>
     /// 視線入力の中心です。つながっているアイトラッカーのクライアントを持ち、視線サンプルを平滑化して
     /// 登録されたキーボードと IEyeGazePointListener に渡し、視線フォーカスと注視クリック
-    /// （カウントダウン、クリック音、リピート）、スイッチ クリック、マウス操作、拡大ビュー、
+    /// （カウントダウン、クリック音、リピート）、スイッチ クリック、拡大ビュー、
     /// 視線の履歴表示、キャリブレーションの入口を受け持ちます。UI スレッドで使います。
     /// </summary>
     public class EyeGazeClient
     {
-        /// <summary>マウス操作で同じ位置を見ているとみなす半径（デバイスピクセル）。</summary>
-        const double MouseDwellRadius = 30;
-
         static EyeGazeClient s_instance;
 
         readonly List<IClickModeOverrider> m_clickModeOverriders = new List<IClickModeOverrider>();
@@ -47,7 +42,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         ExpandData m_expandData;
         Point? m_gazePoint;
         bool m_isEyeInputEnabled;
-        bool m_mouseDragging;
         int m_gazeDataProcessFrameRate = 30;
         SoundPlayer m_clickSound;
         double m_clickSoundVolume = -1;
@@ -109,7 +103,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         public Color CountDownStrokeColor { get; set; }
         public double CountDownOpacity { get; set; }
 
-        /// <summary>キーボードの外では視線でマウスを動かし、注視でクリックするモード。</summary>
+        /// <summary>マウス操作モード（キーボードの外のマウス操作）の設定。ウィンドウは常にオフにします。</summary>
         public bool MouseOperationMode { get; set; }
         public bool IsMouseOperationEnabled { get; set; }
         public bool ExpandClickMouseOperationMode { get; set; }
@@ -240,10 +234,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                 EyeGazeDeviceClient client;
                 if (device == EyeGazeDevice.EyeTribe)
                 {
-                    // 設定は "ホスト:ポート"（既定ではこのマシンの Tracker Server）
-                    string address = Settings.Default.EyeTribeServerAddress;
-                    int separator = address.LastIndexOf(':');
-                    client = new EyeTribeClient(address.Substring(0, separator), int.Parse(address.Substring(separator + 1)));
+                    // このマシンの Tracker Server
+                    client = new EyeTribeClient("localhost", 6555);
                 }
                 else if (device == EyeGazeDevice.TM5)
                 {
@@ -329,7 +321,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             }
             if (m_gazePoint == null)
             {
-                UpdateDwell(null, null, null, now);
+                UpdateDwell(null, now);
                 return;
             }
             var point = m_gazePoint.Value;
@@ -356,8 +348,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             }
 
             IEyeGazeFocusableControl control = null;
-            object target = null;
-            Rect bounds = Rect.Empty;
             if (m_expandData != null)
             {
                 // 拡大ビューの外を見たら拡大ビューを閉じる
@@ -373,32 +363,18 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                 {
                     control = clickable.GetFocusableControl(point);
                 }
-                else if (this.MouseOperationMode && this.IsMouseOperationEnabled)
-                {
-                    // キーボードの外: マウス カーソルを動かし、同じあたりを見続けたらクリックする
-                    SetCursorPos((int)point.X, (int)point.Y);
-                    var anchor = m_dwellTimer.Target as Tuple<Point>;
-                    target = anchor != null && (anchor.Item1 - point).Length <= MouseDwellRadius ? anchor : Tuple.Create(point);
-                    var anchorPoint = ((Tuple<Point>)target).Item1;
-                    bounds = new Rect(anchorPoint.X - MouseDwellRadius, anchorPoint.Y - MouseDwellRadius, MouseDwellRadius * 2, MouseDwellRadius * 2);
-                }
             }
-            if (control != null)
-            {
-                target = control;
-                bounds = control.GazeFocusScreenBounds;
-            }
-            UpdateDwell(target, control, bounds, now);
+            UpdateDwell(control, now);
         }
 
         /// <summary>
         /// 視線フォーカスと注視クリックのカウントダウンを進めます。
         /// </summary>
-        void UpdateDwell(object target, IEyeGazeFocusableControl control, Rect? bounds, DateTime now)
+        void UpdateDwell(IEyeGazeFocusableControl control, DateTime now)
         {
-            bool canClick = target != null && !this.ClickByMouse && (control == null || control.CanClick);
+            bool canClick = control != null && !this.ClickByMouse && control.CanClick;
             // チェックボックスやアナログスティックは見続けてもオンとオフを繰り返さない
-            switch (m_dwellTimer.Update(target, canClick, now, !(control is System.Windows.Controls.Primitives.ToggleButton)))
+            switch (m_dwellTimer.Update(control, canClick, now, !(control is System.Windows.Controls.Primitives.ToggleButton)))
             {
                 case GazeDwellEvents.FocusChanged:
                     SetFocusedControl(control);
@@ -409,10 +385,11 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             }
 
             var progress = m_dwellTimer.GetProgress(now);
-            if (progress.HasValue && canClick && this.ShowGazeControlClickTime && m_dwellTimer.Target != null && bounds.HasValue && !bounds.Value.IsEmpty)
+            var bounds = canClick ? control.GazeFocusScreenBounds : Rect.Empty;
+            if (progress.HasValue && this.ShowGazeControlClickTime && m_dwellTimer.Target != null && !bounds.IsEmpty)
             {
                 ShowOverlay();
-                m_overlay.ShowCountDown(bounds.Value, progress.Value, this.GazeTimeCountDownIndicatorType, this.CountDownColor, this.CountDownStrokeColor, this.CountDownOpacity);
+                m_overlay.ShowCountDown(bounds, progress.Value, this.GazeTimeCountDownIndicatorType, this.CountDownColor, this.CountDownStrokeColor, this.CountDownOpacity);
             }
             else
             {
@@ -481,18 +458,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             if (clickable != null)
             {
                 clickable.InvokeClick(button, clickMode, point);
+                PlayClickSound();
             }
-            else if (this.MouseOperationMode && this.IsMouseOperationEnabled)
-            {
-                MouseClick(button, clickMode, point);
-                // キーボードの外でクリックした位置（キーボードの自動配置はここを避ける）
-                this.LastClickPoint = point;
-            }
-            else
-            {
-                return;
-            }
-            PlayClickSound();
         }
 
         void CloseExpandView()
@@ -506,12 +473,12 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         }
 
         /// <summary>
-        /// 外部スイッチが押されたとき、スイッチでクリックする設定なら視線の位置をクリックします。
+        /// 外部スイッチが押されたとき、スイッチでクリックする設定なら視線の位置のクリックできるキーをクリックします。
         /// </summary>
         /// <param name="isOuterSwitch">外部スイッチからの入力かどうか。</param>
         public void OnSwitchDown(bool isOuterSwitch)
         {
-            if (this.ClickByMouse && m_isEyeInputEnabled && m_gazePoint.HasValue)
+            if (this.ClickByMouse && m_isEyeInputEnabled && m_gazePoint.HasValue && m_focusedControl != null && m_focusedControl.CanClick)
             {
                 PerformClick(m_gazePoint.Value, m_focusedControl);
             }
@@ -582,31 +549,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         }
 
         /// <summary>
-        /// マウス操作モードでのクリックです。ドラッグは1回目で押し、2回目で離します。
-        /// </summary>
-        void MouseClick(MouseButtons button, ClickModes clickMode, Point point)
-        {
-            uint down = button == MouseButtons.Right ? 0x0008u : button == MouseButtons.Middle ? 0x0020u : 0x0002u;
-            uint up = down << 1;
-            SetCursorPos((int)point.X, (int)point.Y);
-            switch (clickMode)
-            {
-                case ClickModes.DoubleClick:
-                    mouse_event(down, 0, 0, 0, UIntPtr.Zero);
-                    mouse_event(up, 0, 0, 0, UIntPtr.Zero);
-                    goto default;
-                case ClickModes.Drag:
-                    mouse_event(m_mouseDragging ? up : down, 0, 0, 0, UIntPtr.Zero);
-                    m_mouseDragging = !m_mouseDragging;
-                    break;
-                default:
-                    mouse_event(down, 0, 0, 0, UIntPtr.Zero);
-                    mouse_event(up, 0, 0, 0, UIntPtr.Zero);
-                    break;
-            }
-        }
-
-        /// <summary>
         /// クリック音を鳴らします。音は短く減衰する音を音量に合わせて作ります。
         /// </summary>
         void PlayClickSound()
@@ -657,11 +599,5 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             stream.Position = 0;
             return stream;
         }
-
-        [DllImport("user32.dll")]
-        static extern bool SetCursorPos(int x, int y);
-
-        [DllImport("user32.dll")]
-        static extern void mouse_event(uint dwFlags, int dx, int dy, uint dwData, UIntPtr dwExtraInfo);
     }
 }

@@ -92,6 +92,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             m_countDown.StrokeThickness = pie ? 1 : Math.Max(2, radius / 5);
             m_countDown.Opacity = opacity;
             m_countDown.Visibility = Visibility.Visible;
+            BringToTop();
         }
 
         public void HideCountDown()
@@ -143,6 +144,16 @@ namespace Bririvia.Keyboard.Common.EyeGaze
             Canvas.SetTop(m_expandHost, Math.Max(0, Math.Min(this.Height - height, center.Y - height / 2)));
             m_expandHost.Child = data.ExpandViewElement;
             m_expandHost.Visibility = Visibility.Visible;
+            BringToTop();
+        }
+
+        /// <summary>
+        /// キーボードや復元ウィンドウは後から最前面に出るので、その上に置き直します（アクティブにはしません）。
+        /// </summary>
+        void BringToTop()
+        {
+            Win32Imports.SetWindowPos(new WindowInteropHelper(this).Handle, Win32Imports.HWND_TOPMOST, 0, 0, 0, 0,
+                Win32Imports.SWP_NOACTIVATE | Win32Imports.SWP_NOMOVE | Win32Imports.SWP_NOSIZE);
         }
 
         public void HideExpandView()
