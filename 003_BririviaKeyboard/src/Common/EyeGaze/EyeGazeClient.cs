@@ -386,7 +386,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
             var progress = m_dwellTimer.GetProgress(now);
             var bounds = canClick ? control.GazeFocusScreenBounds : Rect.Empty;
-            if (progress.HasValue && this.ShowGazeControlClickTime && m_dwellTimer.Target != null && !bounds.IsEmpty)
+            if (progress.HasValue && this.ShowGazeControlClickTime && !bounds.IsEmpty)
             {
                 ShowOverlay();
                 m_overlay.ShowCountDown(bounds, progress.Value, this.GazeTimeCountDownIndicatorType, this.CountDownColor, this.CountDownStrokeColor, this.CountDownOpacity);

@@ -57,9 +57,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
         /// <summary>視線位置が有効かどうか。</summary>
         public bool IsValid { get; set; }
-
-        /// <summary>デバイスのタイムスタンプ（ミリ秒）。</summary>
-        public double TimeStamp { get; set; }
     }
 
     /// <summary>

@@ -255,8 +255,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                 OnReportEyeData(new EyeData()
                 {
                     GazePoint = isValid ? GazePointAdjuster.Instance.AdjustGazePoint(point) : point,
-                    IsValid = isValid,
-                    TimeStamp = data.TimeSpamp
+                    IsValid = isValid
                 });
             }
         }

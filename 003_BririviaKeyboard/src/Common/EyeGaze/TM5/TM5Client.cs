@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 using System.Windows;
 using static Bririvia.Keyboard.Common.EyeGaze.TM5.TM5Imports;
@@ -21,7 +19,11 @@ namespace Bririvia.Keyboard.Common.EyeGaze.TM5
         const double FixationDuration = 100;
 
         readonly Size m_screenSize;
-        readonly List<Tuple<double, Point>> m_fixationSamples = new List<Tuple<double, Point>>();
+        readonly object m_fixationLock = new object();
+        /// <summary>いまの視線のまとまりの始まりの時刻、位置の合計と数。</summary>
+        double m_fixationStartTime;
+        Vector m_fixationSum;
+        int m_fixationCount;
         int m_deviceId;
         Thread m_frameThread;
         volatile bool m_running;
@@ -39,9 +41,9 @@ namespace Bririvia.Keyboard.Common.EyeGaze.TM5
 
         public void CalculateFixedPoint(bool calculate)
         {
-            lock (m_fixationSamples)
+            lock (m_fixationLock)
             {
-                m_fixationSamples.Clear();
+                m_fixationCount = 0;
             }
             m_calculateFixedPoint = calculate;
         }
@@ -134,7 +136,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.TM5
             var gaze = frame.WeightedGazePoint;
             var point = new Point(gaze.x / 100 * m_screenSize.Width, gaze.y / 100 * m_screenSize.Height);
             double timeStamp = frame.ImageData.Timestamp;
-            OnReportEyeData(new EyeData() { GazePoint = point, IsValid = gaze.Valid, TimeStamp = timeStamp });
+            OnReportEyeData(new EyeData() { GazePoint = point, IsValid = gaze.Valid });
 
             if (!m_eyeDetailDataRequired && !m_calculateFixedPoint)
             {
@@ -174,19 +176,25 @@ namespace Bririvia.Keyboard.Common.EyeGaze.TM5
         /// </summary>
         Point? CalculateFixation(double timeStamp, Point? point)
         {
-            lock (m_fixationSamples)
+            lock (m_fixationLock)
             {
                 if (point == null)
                 {
-                    m_fixationSamples.Clear();
+                    m_fixationCount = 0;
                     return null;
                 }
-                if (m_fixationSamples.Count > 0 && (Centroid() - point.Value).Length > FixationRadius)
+                if (m_fixationCount > 0 && (Centroid() - point.Value).Length > FixationRadius)
                 {
-                    m_fixationSamples.Clear();
+                    m_fixationCount = 0;
                 }
-                m_fixationSamples.Add(Tuple.Create(timeStamp, point.Value));
-                if (timeStamp - m_fixationSamples[0].Item1 >= FixationDuration)
+                if (m_fixationCount == 0)
+                {
+                    m_fixationStartTime = timeStamp;
+                    m_fixationSum = new Vector();
+                }
+                m_fixationSum += (Vector)point.Value;
+                m_fixationCount++;
+                if (timeStamp - m_fixationStartTime >= FixationDuration)
                 {
                     return Centroid();
                 }
@@ -196,7 +204,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.TM5
 
         Point Centroid()
         {
-            return new Point(m_fixationSamples.Average(s => s.Item2.X), m_fixationSamples.Average(s => s.Item2.Y));
+            return new Point(m_fixationSum.X / m_fixationCount, m_fixationSum.Y / m_fixationCount);
         }
     }
 }

@@ -136,8 +136,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.Tobii
             OnReportEyeData(new EyeData()
             {
                 GazePoint = new Point(gazePoint.position_xy.x * m_screenSize.Width, gazePoint.position_xy.y * m_screenSize.Height),
-                IsValid = gazePoint.validity == tobii_validity_t.TOBII_VALIDITY_VALID,
-                TimeStamp = gazePoint.timestamp_us / 1000.0
+                IsValid = gazePoint.validity == tobii_validity_t.TOBII_VALIDITY_VALID
             });
         }
     }
