@@ -11,7 +11,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
-using Bririvia.Common;
 using Bririvia.Data.Keyboard;
 using Bririvia.Game;
 using Bririvia.Keyboard.Common.EyeGaze;
@@ -142,13 +141,10 @@ namespace Bririvia.Keyboard
 					// 画像と文字の共用キーの場合
 					if (frameworkElement.DataContext is IImageTextKey)
 					{
-						var imageKey = (IImageTextKey)frameworkElement.DataContext;
 						// Only keys that show a non-image file (a movie) in a non-text mode carry
 						// the movie hover handlers, and only in the play modes listed below, the
 						// ones InitializeKeyboard attaches them for; other play modes remove nothing.
-						if (!string.IsNullOrWhiteSpace(imageKey.DisplayFile) &&
-							(imageKey.DisplayMode != ImageTextKeyDisplayModes.Text) &&
-							(imageKey.DisplayFileType != FileTypes.Image))
+						if (IsMovieKey(frameworkElement.DataContext))
 						{
 							// Each layout grid's Tag is expected to hold its KeyLayout; a null or
 							// other Tag throws here.
