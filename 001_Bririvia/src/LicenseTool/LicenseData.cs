@@ -32,14 +32,8 @@ namespace Bririvia.LicenseTool
         /// </summary>
         public static bool IsLicensed()
         {
-            using (var registry = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default).OpenSubKey(LicenseKeyPath))
-            {
-                if (registry == null || registry.GetValue("LicenseType") == null)
-                {
-                    return false;
-                }
-            }
-            return String.Compare(Load().LicenseID, GetLicenseID(), StringComparison.Ordinal) == 0;
+            LicenseData data = TryLoad();
+            return data != null && String.Compare(data.LicenseID, GetLicenseID(), StringComparison.Ordinal) == 0;
         }
 
         /// <summary>
@@ -47,11 +41,19 @@ namespace Bririvia.LicenseTool
         /// </summary>
         public static LicenseData Load()
         {
+            return TryLoad() ?? throw new InvalidOperationException("No license is registered.");
+        }
+
+        /// <summary>
+        /// 保存されたライセンスを読み込みます。ライセンスが無い場合は null を返します。
+        /// </summary>
+        private static LicenseData TryLoad()
+        {
             using (var registry = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default).OpenSubKey(LicenseKeyPath))
             {
                 if (registry == null || registry.GetValue("LicenseType") == null)
                 {
-                    throw new InvalidOperationException("No license is registered.");
+                    return null;
                 }
                 LicenseData data = new LicenseData();
                 data.LicenseType = (LicenseTypes)Enum.Parse(typeof(LicenseTypes), (string)registry.GetValue("LicenseType"));

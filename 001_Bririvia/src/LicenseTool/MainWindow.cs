@@ -146,17 +146,7 @@ namespace Bririvia.LicenseTool
                 string licenseID = LicenseData.GetLicenseID();
                 if (LicenseServer.Register(this.MailAddressTextBox.Text, this.PasswordTextBox.Password, this.OnlineLicenseKeyInputTextBox.Text, licenseID))
                 {
-                    LicenseData data = new LicenseData();
-                    data.LicenseType = LicenseData.LicenseTypes.OnlineLicense;
-                    data.LicenseID = licenseID;
-                    data.LicenseKey = this.OnlineLicenseKeyInputTextBox.Text;
-                    LicenseData.Save(data);
-
-                    SetLicenseData(data);
-                    this.RegisterLicensePanel.Visibility = Visibility.Collapsed;
-                    this.LicensedPanel.Visibility = Visibility.Visible;
-
-                    MessageBox.Show(this, R.LicenseRegisteredMessage, R.AppName);
+                    SaveRegisteredLicense(LicenseData.LicenseTypes.OnlineLicense, licenseID, this.OnlineLicenseKeyInputTextBox.Text);
                 }
                 else
                 {
@@ -170,6 +160,22 @@ namespace Bririvia.LicenseTool
             }
         }
 
+        // Saves a license that was found valid and shows the licensed panel.
+        private void SaveRegisteredLicense(LicenseData.LicenseTypes licenseType, string licenseID, string licenseKey)
+        {
+            LicenseData data = new LicenseData();
+            data.LicenseType = licenseType;
+            data.LicenseID = licenseID;
+            data.LicenseKey = licenseKey;
+            LicenseData.Save(data);
+
+            SetLicenseData(data);
+            this.RegisterLicensePanel.Visibility = Visibility.Collapsed;
+            this.LicensedPanel.Visibility = Visibility.Visible;
+
+            MessageBox.Show(this, R.LicenseRegisteredMessage, R.AppName);
+        }
+
         private void RegisterOfflineLicense()
         {
             try
@@ -178,17 +184,7 @@ namespace Bririvia.LicenseTool
                 string key = LicenseStringCryptography.Encrypt("BriviLio", licenseID);
                 if (String.Compare(key, this.OfflineLicenseKeyInputTextBox.Text, StringComparison.InvariantCulture) == 0)
                 {
-                    LicenseData data = new LicenseData();
-                    data.LicenseType = LicenseData.LicenseTypes.OfflineLicense;
-                    data.LicenseID = licenseID;
-                    data.LicenseKey = this.OfflineLicenseKeyInputTextBox.Text;
-                    LicenseData.Save(data);
-
-                    SetLicenseData(data);
-                    this.RegisterLicensePanel.Visibility = Visibility.Collapsed;
-                    this.LicensedPanel.Visibility = Visibility.Visible;
-
-                    MessageBox.Show(this, R.LicenseRegisteredMessage, R.AppName);
+                    SaveRegisteredLicense(LicenseData.LicenseTypes.OfflineLicense, licenseID, this.OfflineLicenseKeyInputTextBox.Text);
                 }
                 else
                 {
