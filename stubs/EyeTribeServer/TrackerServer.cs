@@ -91,12 +91,6 @@ namespace EyeTribeServerStandIn
             }
         }
 
-        /// <summary>Sends a notification (800 calibration changed, 801 display changed, 802 tracker state changed) to every client.</summary>
-        public void Notify(string category, int statusCode)
-        {
-            Broadcast(string.Format(CultureInfo.InvariantCulture, "{{\"category\":\"{0}\",\"statuscode\":{1}}}", category, statusCode), s => true);
-        }
-
         void OnAccept(IAsyncResult result)
         {
             TcpClient client;

@@ -131,10 +131,9 @@ namespace Bririvia.Tests
 
             // The AnalogElements mask names the six analog elements, and only them.
             m_service.SetAnalogElementValues(new[] { E.AnalogElements, E.RightX }, new sbyte[] { 50, -90 });
-            var outputs = new sbyte[36];
-            List<Change> changes = Watch(c => { gcdstub_GetOutputs(outputs); return slots.Select(s => outputs[s]).SequenceEqual(expected); }, 5000, slots);
+            List<Change> changes = Watch(c => slots.Select(s => m_seen[s]).SequenceEqual(expected), 5000, slots);
 
-            Assert.Equal(expected, slots.Select(s => outputs[s]));
+            Assert.Equal(expected, slots.Select(s => m_seen[s]));
             Assert.DoesNotContain(changes, c => c.Slot == 0);
         }
 

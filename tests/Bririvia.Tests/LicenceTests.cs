@@ -18,10 +18,8 @@ namespace Bririvia.Tests
 {
     /// <summary>
     /// The licence record and the trial gate. Mono keeps the registry in folders; each test points both
-    /// hives at a temp folder of its own, so nothing is written to this machine's registry. Tests that
-    /// use the registry share the "Registry" collection, so they do not run at the same time.
+    /// hives at a temp folder of its own, so nothing is written to this machine's registry.
     /// </summary>
-    [Collection("Registry")]
     public class LicenceTests : IDisposable
     {
         private const BindingFlags StaticField = BindingFlags.Static | BindingFlags.NonPublic;
