@@ -35,9 +35,8 @@ namespace Bririvia.Keyboard
                     return ret;
                 }
             }
-            else
+            else if (item != null)
             {
-                // This throws if item is null, because GetType is called with no null check.
                 DataTemplate ret = this.Resources[item.GetType().Name] as DataTemplate;
                 if (ret != null)
                 {

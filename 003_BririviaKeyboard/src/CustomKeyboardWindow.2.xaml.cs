@@ -26,8 +26,10 @@ namespace Bririvia.Keyboard
                 }
                 else
                 {
-                    var resource = System.Windows.Application.GetResourceStream(uri);
-                    m_keyboard = Data.Keyboard.CustomKeyboard.Load(resource.Stream);
+                    using (var resource = System.Windows.Application.GetResourceStream(uri).Stream)
+                    {
+                        m_keyboard = Data.Keyboard.CustomKeyboard.Load(resource);
+                    }
                 }
             }
             catch (System.Exception exception)

@@ -112,9 +112,9 @@ namespace Bririvia.Keyboard
                             CustomKeyboardStates.Instance.OperatingGameElements = m_gameServiceClient.SetElementValues(settingElements.ToArray(), setValues.ToArray());
                             break;
                         case Data.Keyboard.GameToggleKeyOperationModes.AlwaysKeep:
-                            // Always resets the key's inputs to 0; extra inputs are not touched in
-                            // this mode.
-                            CustomKeyboardStates.Instance.OperatingGameElements = m_gameServiceClient.SetElementValue(operatingElements, 0);
+                            // Always sets the key's inputs and keeps them set (leaving the key
+                            // releases nothing); extra inputs are not touched in this mode.
+                            CustomKeyboardStates.Instance.OperatingGameElements = m_gameServiceClient.SetElementValues(operateElementValues.Keys.ToArray(), operateElementValues.Values.ToArray());
                             break;
                     }
                 }

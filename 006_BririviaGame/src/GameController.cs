@@ -597,8 +597,8 @@ namespace Bririvia.Game {
 			lock ( this.m_comboDictionayLock ) {
 				this.m_comboDictionay[ ++this.m_comboID ] = comboInputs;
 				this.m_comboIndexDictionay[ this.m_comboID ] = -1;
+				return this.m_comboID;
 			}
-			return this.m_comboID;
 		}
 
 		/// <summary>
@@ -814,17 +814,17 @@ namespace Bririvia.Game {
 			else {
 				if ( elementState.Value == 0 ) {
 					if ( value != 0 ) {//現状コントローラーボタンが押されていないが、新たにボタンを押す場合
-						// Example: pressed at T and released at T+40, a press requested at T+45
-						// falls before T+60. The last press output's ExecuteTime becomes max(T+25,
-						// T+40) = T+40, and the new press goes to T+60.
+						// Example: pressed at T with its release queued for T+400, a press requested
+						// at T+60 falls before T+420. The release output's ExecuteTime becomes
+						// max(T+40, T+40) = T+40, and the new press goes to T+60.
 						if ( elementState.LastReleaseData != null ) {//最後に離した時間の20msec後より前に操作が割り込むと20msecなくなるので、執行時間を補正して20msecを保障する。
 							DateTime tempTime = elementState.LastReleaseData.ExecuteTime.AddMilliseconds( GameController.ReleaseKeepTime );
 							if ( executeTime < tempTime ) {
 								if ( elementState.LastPressData != null ) {
 									DateTime reduceLastPressTime = executeTime.AddMilliseconds( -1 * GameController.ReleaseKeepTime );
 									DateTime pressKeepEndTime = elementState.LastPressData.ExecuteTime.AddMilliseconds( GameController.PressKeepTime );
-									elementState.LastPressData.ExecuteTime = ( reduceLastPressTime < pressKeepEndTime ) ? pressKeepEndTime : reduceLastPressTime;
-									executeTime = elementState.LastPressData.ExecuteTime.AddMilliseconds( GameController.ReleaseKeepTime );
+									elementState.LastReleaseData.ExecuteTime = ( reduceLastPressTime < pressKeepEndTime ) ? pressKeepEndTime : reduceLastPressTime;
+									executeTime = elementState.LastReleaseData.ExecuteTime.AddMilliseconds( GameController.ReleaseKeepTime );
 								}
 								else {
 									executeTime = tempTime;

@@ -108,6 +108,12 @@ namespace Bririvia.Tests
             // A still holds the minimum press: 40 ms, a fifth of X's 200 ms.
             Assert.InRange(x / a, 1, 10);
             Assert.InRange(b / x, 1.4, 3);
+
+            // A press asked for while a timed press still holds lets go of it and presses again.
+            m_service.SetElementValueFor(E.A, 100, 400);
+            m_service.SetElementValue(E.A, 100);
+            m_service.SetElementValue(E.A, 0);
+            Assert.Equal("18:100 18:0 18:100 18:0", Sequence(Watch(c => c.Count == 4, 1000, 18)));
         }
 
         [Fact]

@@ -170,8 +170,11 @@ namespace Bririvia.Common
                     {
                         // Resource form: the prefix is cut off and a leading slash added, so the
                         // rest becomes a relative URI resolved by Application.GetResourceStream.
-                        image = ImageLoader.LoadImage(Application.GetResourceStream(new Uri("/" + 
-                            pathSize.Item1.Substring(CustomKeyboard.ResFilePrefix.Length), UriKind.Relative)).Stream, pathSize.Item2);
+                        using (var stream = Application.GetResourceStream(new Uri("/" + 
+                            pathSize.Item1.Substring(CustomKeyboard.ResFilePrefix.Length), UriKind.Relative)).Stream)
+                        {
+                            image = ImageLoader.LoadImage(stream, pathSize.Item2);
+                        }
 
                     }
                     else

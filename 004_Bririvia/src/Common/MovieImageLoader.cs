@@ -242,10 +242,10 @@ namespace Bririvia.Common
 
                                 image = GetScaleTransformedBitmap(captureBitmap, (int)pathSize.Item2.Width, (int)pathSize.Item2.Height, true);
                                 image.Freeze();
-                                // Closes the media once the frame is captured, before the next
-                                // request sets a new Source.
-                                m_moviePreviewControl.Close();
                             }
+                            // Closes the media once the frame is captured, or none could be,
+                            // before the next request sets a new Source.
+                            m_moviePreviewControl.Close();
                         }
                     );
 

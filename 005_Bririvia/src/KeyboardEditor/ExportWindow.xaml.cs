@@ -234,7 +234,14 @@ namespace Bririvia.KeyboardEditor
 
             if (tempResourceFolder != null && Directory.Exists(tempResourceFolder))
             {
-                Directory.Delete(tempResourceFolder, true);
+                try
+                {
+                    Directory.Delete(tempResourceFolder, true);
+                }
+                catch (Exception ex)
+                {
+                    ApplicationTraceSource.TraceEvent(TraceEventType.Warning, 0, ex.ToString());
+                }
             }
             
             this.Dispatcher.BeginInvoke(

@@ -222,11 +222,12 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                     if (parentWindow != null)
                     {
                         // The transform to the window is applied first so that nested layout
-                        // transforms affect both the offset and the size.
-                        var parentbounds = this.TransformToAncestor(parentWindow).TransformBounds(new Rect(new Point(0, 0), this.RenderSize));
+                        // transforms affect both the offset and the size, which is converted to
+                        // device pixels as in GazeFocusScreenBounds.
+                        var size = MiscHelper.TransformToDevice(new Point(this.RenderSize.Width, this.RenderSize.Height));
+                        var parentbounds = this.TransformToAncestor(parentWindow).TransformBounds(new Rect(0, 0, size.X, size.Y));
 
-                        // Only the location is converted to screen pixels. The width and height
-                        // remain in window-space units.
+                        // The location is converted to screen pixels.
                         var dpiFixedLoc = parentWindow.PointToScreen(parentbounds.Location);
 
                         parentbounds.X = dpiFixedLoc.X;
@@ -263,9 +264,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                         var parentWindow = MiscHelper.FindVisualParent<Window>(this);
                         if (parentWindow != null)
                         {
-                            // The size is scaled to device units before it is transformed, so this
-                            // branch's size differs from ScreenBounds by the DPI factor. At 2x, a
-                            // 30x30 part yields 60x30... that is, 60x60.
+                            // The size is scaled to device units before it is transformed, as in
+                            // ScreenBounds. At 2x, a 30x30 part yields 60x60.
                             var gzFocusSize = MiscHelper.TransformToDevice(new Point(gzFocus.RenderSize.Width, gzFocus.RenderSize.Height));
 
                             var gzFocusbounds = gzFocus.TransformToAncestor(parentWindow).TransformBounds(new Rect(0, 0, gzFocusSize.X, gzFocusSize.Y));

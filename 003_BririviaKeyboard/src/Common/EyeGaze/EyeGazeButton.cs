@@ -180,10 +180,11 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                     if (parent != null)
                     {
                         // The control is first mapped into window coordinates, so that layout and
-                        // render transforms between it and the window are included. Only the
-                        // top-left corner is then converted to screen; width and height stay in
-                        // window units.
-                        var r = this.TransformToAncestor(parent).TransformBounds(new Rect(new Point(0, 0), RenderSize));
+                        // render transforms between it and the window are included. The size is
+                        // converted to device pixels first, as GazeFocusScreenBounds does, and the
+                        // top-left corner is then converted to screen.
+                        var size = MiscHelper.TransformToDevice(new Point(RenderSize.Width, RenderSize.Height));
+                        var r = this.TransformToAncestor(parent).TransformBounds(new Rect(0, 0, size.X, size.Y));
                         var pos = parent.PointToScreen(r.Location);
                         r.X = pos.X;
                         r.Y = pos.Y;

@@ -200,9 +200,10 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                     Window parent = MiscHelper.FindVisualParent<Window>(this);
                     if (parent != null)
                     {
-                        // Window-relative bounds include intermediate transforms. Only the origin
-                        // is converted to screen, and the size stays in window units.
-                        var r = this.TransformToAncestor(parent).TransformBounds(new Rect(new Point(0, 0), RenderSize));
+                        // Window-relative bounds include intermediate transforms. The size is
+                        // converted to device pixels first, and the origin to screen.
+                        var size = MiscHelper.TransformToDevice(new Point(RenderSize.Width, RenderSize.Height));
+                        var r = this.TransformToAncestor(parent).TransformBounds(new Rect(0, 0, size.X, size.Y));
                         var pos = parent.PointToScreen(r.Location);
                         r.X = pos.X;
                         r.Y = pos.Y;

@@ -221,14 +221,14 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                     var parentWindow = MiscHelper.FindVisualParent<Window>(this);
                     if (parentWindow != null)
                     {
-                        // The control's own 0,0 and render size are mapped into window coordinates
-                        // first, so any layout or render transforms between the control and the
-                        // window are applied to both position and size.
-                        var parentbounds = this.TransformToAncestor(parentWindow).TransformBounds(new Rect(new Point(0, 0), this.RenderSize));
+                        // The control's own 0,0 and render size, converted to device pixels, are
+                        // mapped into window coordinates first, so any layout or render transforms
+                        // between the control and the window are applied to both position and size.
+                        var size = MiscHelper.TransformToDevice(new Point(this.RenderSize.Width, this.RenderSize.Height));
+                        var parentbounds = this.TransformToAncestor(parentWindow).TransformBounds(new Rect(0, 0, size.X, size.Y));
 
-                        // Only the top-left corner goes through PointToScreen, which applies the
-                        // window offset and DPI scaling. The width and height stay in window
-                        // units.
+                        // The top-left corner goes through PointToScreen, which applies the window
+                        // offset and DPI scaling.
                         var dpiFixedLoc = parentWindow.PointToScreen(parentbounds.Location);
 
                         parentbounds.X = dpiFixedLoc.X;
@@ -268,8 +268,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                         if (parentWindow != null)
                         {
                             // The size is converted to device pixels before the transform to the
-                            // window, unlike ScreenBounds, which passes RenderSize unchanged. At a
-                            // 1.5 scale factor, a 40x20 part would become 60x30 here.
+                            // window, as in ScreenBounds. At a 1.5 scale factor, a 40x20 part
+                            // would become 60x30 here.
                             var gzFocusSize = MiscHelper.TransformToDevice(new Point(gzFocus.RenderSize.Width, gzFocus.RenderSize.Height));
 
                             var gzFocusbounds = gzFocus.TransformToAncestor(parentWindow).TransformBounds(new Rect(0, 0, gzFocusSize.X, gzFocusSize.Y));

@@ -362,6 +362,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 						if (ShowMessageBox(global::Bririvia.Keyboard.Properties.Resources.ConfirmStartRecordingWithoutVideoRecording, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
 						{
 							m_videoRecordingStartWaitEvent.Dispose();
+							m_countDownWaitEvent.Dispose();
 							return false;
 						}
 					}
@@ -369,6 +370,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 				else if (ShowMessageBox(global::Bririvia.Keyboard.Properties.Resources.ConfirmStartRecordingWithoutVideoRecording, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
 				{
 					m_videoRecordingStartWaitEvent.Dispose();
+					m_countDownWaitEvent.Dispose();
 					return false;
 				}
 			}
@@ -645,9 +647,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 				{
 					try
 					{
-						// Older projects keep the slides in the project itself. On failure the
-						// in-memory SlideList is cleared entirely, not only this session's
-						// entries.
+						// Older projects keep the slides in the project itself. On failure this
+						// session's entries are taken back out of the in-memory SlideList.
 						Project.RecordSummaryList.Add(summary);
 						ProjectData.SaveRecordSummaries(recordSummariesFilePath, Project.RecordSummaryList);
 
@@ -667,7 +668,10 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
 						//プロジェクトを元に戻す
 
-						Project.SlideList.Clear();
+						foreach (var slideData in slideDataList)
+						{
+							Project.SlideList.Remove(slideData);
+						}
 						Project.RecordSummaryList.Remove(summary);
 
 						try
@@ -877,6 +881,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 					// instead.
 					if (!recordingStarted && Thread.VolatileRead(ref m_countDownTimeBeforeRecording) > 0)
 					{
+						m_countDownWaitEvent.Reset();
 						Dispatcher.Invoke(new Action(() =>
 						{
 							if (m_preparingCameraWindow == null)
@@ -1017,9 +1022,9 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 						m_tm5Client.SetEyeDetailDataRequired(false);
 					}
 
-					EyeGazeLogData.Save(dataFilePath, m_logData);
-
 					m_logging = false;
+
+					EyeGazeLogData.Save(dataFilePath, m_logData);
 				}
 			}
 		}

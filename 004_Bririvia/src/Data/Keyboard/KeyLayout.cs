@@ -135,11 +135,13 @@ namespace Bririvia.Data.Keyboard
 				// Parses the text that the KeyMargin setter produced with the same converter's
 				// ConvertToString, giving back the nullable Thickness.
 				m_keyMargin = (Thickness?)KeyButton.ThicknessConverter.ConvertFromString(marginValue);
+				KeyMarginValue = marginValue;
 			}
 			var keyPaddingRatioValue = info.GetString("KeyPaddingRatioValue");
 			if (keyPaddingRatioValue != null)
 			{
 				m_keyPaddingRatio = (Thickness?)KeyButton.ThicknessConverter.ConvertFromString(keyPaddingRatioValue);
+				KeyPaddingRatioValue = keyPaddingRatioValue;
 			}
 		}
 

@@ -329,10 +329,10 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                     foreach (CalibrationPointResult result in e.Data.CalibrationPoints)
                     {
                         // Points whose state is not Valid are queued again and shown one more
-                        // time. Their Coordinates are used directly as canvas positions.
+                        // time. Their Coordinates are screen pixels, queued as panel positions.
                         if (result.State != CalibrationPointState.Valid)
                         {
-                            m_calibrationPointQueue.Enqueue(new Point(result.Coordinates.X, result.Coordinates.Y));
+                            m_calibrationPointQueue.Enqueue(CaliblationPanel.PointFromScreen(new Point(result.Coordinates.X, result.Coordinates.Y)));
                         }
                     }
                     if (m_calibrationPointQueue.Count > 0)
