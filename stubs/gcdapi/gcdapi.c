@@ -1,6 +1,6 @@
 /*
  * Stand-in for gcdapi.dll, the controller adapter's library (a device: it is not rebuilt here).
- * Written from its caller, 006_BririviaGame/src/TitanOne.device.cs: the five exports that it binds,
+ * Written from its caller, src/BririviaGame/TitanOne.device.cs: the five exports that it binds,
  * with the report layout that it declares. There is no adapter: the "physical controller" is a set
  * of 30 input values, neutral (0) unless a test sets them, and each write keeps the 36 output
  * values. Two extra exports let a test set the inputs and read the outputs back.

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the three kernel32.dll functions that 006_BririviaGame/src/TitanOne.device.cs calls,
+ * Stand-in for the three kernel32.dll functions that src/BririviaGame/TitanOne.device.cs calls,
  * for Mono off Windows: BririviaGame.exe.config maps kernel32.dll to this libkernel32.so.
  * LoadLibrary opens a library by path; for "dir/name.dll" that does not exist it opens
  * "dir/libname.so", the name that Mono uses for a native library beside an assembly.
