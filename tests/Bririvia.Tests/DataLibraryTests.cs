@@ -67,7 +67,7 @@ namespace Bririvia.Tests
 
             // Each platform member carries the bit of the same control in GameControllerElements,
             // and the keyboard converts by number.
-            Assert.Equal(Bririvia.Game.GameControllerElements.B, (Bririvia.Game.GameControllerElements)(dynamic)read.Element);
+            Assert.Equal(Bririvia.Game.GameControllerElements.B, (Bririvia.Game.GameControllerElements)read.Element);
             foreach (Type platform in new[] { typeof(XBox360Elements), typeof(XBoxOneElements), typeof(PlayStation3Elements), typeof(PlayStation4Elements), typeof(NintendoSwitchElements) })
             {
                 Assert.Equal(typeof(long), Enum.GetUnderlyingType(platform));

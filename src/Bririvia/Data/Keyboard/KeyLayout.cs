@@ -853,11 +853,11 @@ namespace Bririvia.Data.Keyboard
 			clone.KeyPaddingRatio = KeyPaddingRatio;
 			clone.ClipKeyExistingArea = ClipKeyExistingArea;
 
-			// Each key is copied with its own Clone; the "as" cast adds null to the list if a
-			// key's clone is not a KeyButton.
+			// Each key is copied with its own Clone; a key type that does not override Clone
+			// adds null to the list.
 			foreach (KeyButton key in Keys)
 			{
-				clone.Keys.Add(key.Clone() as KeyButton);
+				clone.Keys.Add(key.Clone());
 			}
 		}
 

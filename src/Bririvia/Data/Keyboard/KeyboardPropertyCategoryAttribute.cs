@@ -39,7 +39,7 @@ namespace Bririvia.Data.Keyboard
 		/// <returns>リソースから取得されたローカライズされたテキスト。リソースにアクセスできない場合は、<paramref name="value"/> が &lt;null&gt; に設定されています。</returns>
 		protected override String GetLocalizedString(String value)
 		{
-			String categoryName = (String)Properties.Resources.ResourceManager.GetString("KeyboardPropertyCategory" + value);
+			String categoryName = Properties.Resources.ResourceManager.GetString("KeyboardPropertyCategory" + value);
 			if (categoryName != null) return categoryName;
 
 			return base.GetLocalizedString(value);
