@@ -138,13 +138,13 @@ namespace Bririvia.Common
         {
             // Polled before each request; the volatile read makes sure a write from StopLoading on
             // another thread is seen here.
-            while (Thread.VolatileRead(ref m_stopLoading) == default)
+            while (Thread.VolatileRead(ref m_stopLoading) == 0)
             {
                 // キューを取り出す
                 Tuple<string, Size> pathSize = null;
                 lock (m_loadingThreadLock)
                 {
-                    if (m_loadQueue.Count > default(int))
+                    if (m_loadQueue.Count > 0)
                     {
                         pathSize = m_loadQueue.Dequeue();
                     }
@@ -206,7 +206,7 @@ namespace Bririvia.Common
             lock (m_loadingThreadLock)
             {
                 m_loadingThread = null;
-                if ((Thread.VolatileRead(ref m_stopLoading) == default(int)) && (m_loadQueue.Count > default(int)))
+                if ((Thread.VolatileRead(ref m_stopLoading) == 0) && (m_loadQueue.Count > 0))
                 {
                     StartLoading();
                 }

@@ -288,7 +288,7 @@ namespace Bririvia.Common
             lock (m_loadingThreadLock)
             {
                 m_loadingThread = null;
-                if ((Thread.VolatileRead(ref m_stopLoading) == default) && (m_loadQueue.Count > 0))
+                if ((Thread.VolatileRead(ref m_stopLoading) == 0) && (m_loadQueue.Count > 0))
                 {
                     StartLoading();
                 }
