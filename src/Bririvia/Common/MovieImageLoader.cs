@@ -163,7 +163,7 @@ namespace Bririvia.Common
                 try
                 {
                     // データを読み込む
-                    var op1 = m_moviePreviewControl.Dispatcher.BeginInvoke(
+                    var openOperation = m_moviePreviewControl.Dispatcher.BeginInvoke(
                         DispatcherPriority.Normal,
                         (Action)delegate
                         {
@@ -187,18 +187,18 @@ namespace Bririvia.Common
                     // Wait returns on timeout with Pending or Executing; the loop keeps waiting
                     // until the step completes or is aborted, checking the stop flag on each
                     // round.
-                    var status = op1.Wait(waitTime);
+                    var status = openOperation.Wait(waitTime);
                     while (status != DispatcherOperationStatus.Aborted && status != DispatcherOperationStatus.Completed)
                     {
                         if (Thread.VolatileRead(ref m_stopLoading) == 1)
                         {
                             // Abort only cancels an operation that is still pending; one already
                             // running on the UI thread completes anyway.
-                            op1.Abort();
+                            openOperation.Abort();
                             stopRequested = true;
                             break;
                         }
-                        status = op1.Wait(waitTime);
+                        status = openOperation.Wait(waitTime);
                     }
                     if (stopRequested)
                     {
@@ -220,9 +220,9 @@ namespace Bririvia.Common
                     }
 
                     // Assigned inside the UI-thread delegate; the worker reads image only after
-                    // op2 has completed.
+                    // captureOperation has completed.
                     RenderTargetBitmap captureBitmap = null;
-                    var op2 = m_moviePreviewControl.Dispatcher.BeginInvoke(
+                    var captureOperation = m_moviePreviewControl.Dispatcher.BeginInvoke(
                         DispatcherPriority.Normal,
                         (Action)delegate
                         {
@@ -251,16 +251,16 @@ namespace Bririvia.Common
 
                     // Same wait pattern as the first step: completed or aborted ends the loop, and
                     // a stop aborts the step and leaves the worker.
-                    status = op2.Wait(waitTime);
+                    status = captureOperation.Wait(waitTime);
                     while (status != DispatcherOperationStatus.Aborted && status != DispatcherOperationStatus.Completed)
                     {
                         if (Thread.VolatileRead(ref m_stopLoading) == 1)
                         {
-                            op2.Abort();
+                            captureOperation.Abort();
                             stopRequested = true;
                             break;
                         }
-                        status = op2.Wait(waitTime);
+                        status = captureOperation.Wait(waitTime);
                     }
                     if (stopRequested)
                     {

@@ -100,10 +100,10 @@ namespace Bririvia.Data.Keyboard
         /// PropertyChangedEventArgs。
         protected void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            PropertyChangedEventHandler h = this.PropertyChanged;
-            if (h != null)
+            PropertyChangedEventHandler handler = this.PropertyChanged;
+            if (handler != null)
             {
-                h(this, e);
+                handler(this, e);
             }
         }
 

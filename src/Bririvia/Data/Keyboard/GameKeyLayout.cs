@@ -60,12 +60,12 @@ namespace Bririvia.Data.Keyboard
 
         protected override void CloneMember(KeyLayout clone)
         {
-            var member = ((GameKeyLayout)clone);
-            member.Combo1 = Combo1;
-            member.Combo2 = Combo2;
-            member.Combo3 = Combo3;
-            member.Combo4 = Combo4;
-            member.Combo5 = Combo5;
+            var gameClone = ((GameKeyLayout)clone);
+            gameClone.Combo1 = Combo1;
+            gameClone.Combo2 = Combo2;
+            gameClone.Combo3 = Combo3;
+            gameClone.Combo4 = Combo4;
+            gameClone.Combo5 = Combo5;
             base.CloneMember(clone);
         }
 
