@@ -82,13 +82,13 @@ namespace Bririvia.KeyboardEditor
                 try
                 {
                     // 一時リソースフォルダを作る
-                    var trialB = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(path));
-                    tempResourceFolder = trialB;
-                    var binc = 2;
+                    var baseTempResourceFolder = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(path));
+                    tempResourceFolder = baseTempResourceFolder;
+                    var folderNumber = 2;
                     while (Directory.Exists(tempResourceFolder) || File.Exists(tempResourceFolder))
                     {
-                        tempResourceFolder = trialB + "(" + binc + ")";
-                        ++binc;
+                        tempResourceFolder = baseTempResourceFolder + "(" + folderNumber + ")";
+                        ++folderNumber;
                     }
 
                     Directory.CreateDirectory(tempResourceFolder);
@@ -99,7 +99,7 @@ namespace Bririvia.KeyboardEditor
                         folderName = customKeyboard.Name;
                         keyLayouts = customKeyboard.KeyLayouts;
                     }
-                    var resourceF = Path.Combine(tempResourceFolder, folderName);
+                    var resourceFolder = Path.Combine(tempResourceFolder, folderName);
 
                     if (Thread.VolatileRead(ref this.m_canceled) != 0)
                     {
@@ -115,18 +115,18 @@ namespace Bririvia.KeyboardEditor
                         {
                             if (key is IImageTextKey)
                             {
-                                var kocs = (IImageTextKey)key;
-                                if (!string.IsNullOrEmpty(kocs.DisplayFile) &&
-                                !kocs.DisplayFile.StartsWith(CustomKeyboard.ResFilePrefix))
+                                var imageTextKey = (IImageTextKey)key;
+                                if (!string.IsNullOrEmpty(imageTextKey.DisplayFile) &&
+                                !imageTextKey.DisplayFile.StartsWith(CustomKeyboard.ResFilePrefix))
                                 {
-                                    if (File.Exists(kocs.DisplayFile))
+                                    if (File.Exists(imageTextKey.DisplayFile))
                                     {
-                                        CopyResourceFileToResourceFolder(kocs.DisplayFile, resourceF, folderName, resourcePathDictionary);
-                                        kocs.DisplayFile = resourcePathDictionary[kocs.DisplayFile];
+                                        CopyResourceFileToResourceFolder(imageTextKey.DisplayFile, resourceFolder, folderName, resourcePathDictionary);
+                                        imageTextKey.DisplayFile = resourcePathDictionary[imageTextKey.DisplayFile];
                                     }
                                     else
                                     {
-                                        kocs.DisplayFile = null;
+                                        imageTextKey.DisplayFile = null;
                                     }
                                 }
                             }
@@ -142,7 +142,7 @@ namespace Bririvia.KeyboardEditor
                     if (customKeyboard != null)
                     {
                         customKeyboard.LockPassword = null;
-                        CustomKeyboard.Save(resourceF + CustomKeyboard.FileExtension, customKeyboard);
+                        CustomKeyboard.Save(resourceFolder + CustomKeyboard.FileExtension, customKeyboard);
                     }
 
                     if (Thread.VolatileRead(ref this.m_canceled) != 0)
@@ -150,11 +150,11 @@ namespace Bririvia.KeyboardEditor
                         goto CHECK_CANCEL;
                     }
 
-                    var bigFolderPath = Path.GetDirectoryName(path);
+                    var exportFolder = Path.GetDirectoryName(path);
                     // テンポラリファイルのパスを決める
                     do
                     {
-                        tempZipFile = Path.Combine(bigFolderPath, Path.GetRandomFileName());
+                        tempZipFile = Path.Combine(exportFolder, Path.GetRandomFileName());
                     } while (File.Exists(tempZipFile) || Directory.Exists(tempZipFile));
 
                     // 圧縮する
@@ -165,12 +165,12 @@ namespace Bririvia.KeyboardEditor
                     {
                         var pathWOExt = Path.GetFileNameWithoutExtension(path);
                         var ext = Path.GetExtension(path);
-                        zipBackPath = Path.Combine(bigFolderPath, pathWOExt + Properties.Resources.BackupDataSuffix + ext);
-                        var ainc = 2;
+                        zipBackPath = Path.Combine(exportFolder, pathWOExt + Properties.Resources.BackupDataSuffix + ext);
+                        var backupNumber = 2;
                         while (File.Exists(zipBackPath) || Directory.Exists(zipBackPath))
                         {
-                            zipBackPath = Path.Combine(bigFolderPath, pathWOExt + Properties.Resources.BackupDataSuffix + ainc + ext);
-                            ++ainc;
+                            zipBackPath = Path.Combine(exportFolder, pathWOExt + Properties.Resources.BackupDataSuffix + backupNumber + ext);
+                            ++backupNumber;
                         }
                         File.Move(path, zipBackPath);
                     }
