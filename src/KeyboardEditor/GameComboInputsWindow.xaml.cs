@@ -262,7 +262,7 @@ namespace Bririvia.KeyboardEditor
                         m_selectedItem = item;
                         OnSelectionItemChanged();
                     }
-                    else if ((object)item == (object)m_selectedItem)
+                    else if (item == m_selectedItem)
                     {
                         m_selectedItem = null;
                         OnSelectionItemChanged();
@@ -313,7 +313,7 @@ namespace Bririvia.KeyboardEditor
         {
             GameControllerElements captureElement =
                 (GameControllerElements)CaptureElementComboBox.SelectedValue;
-            if ((ulong)captureElement == 0)
+            if (captureElement == GameControllerElements.None)
             {
                 MessageBox.Show(this,
                     Properties.Resources.NoCaptureElementErrorMessage,
