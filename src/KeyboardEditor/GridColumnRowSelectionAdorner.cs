@@ -72,13 +72,13 @@ namespace Bririvia.KeyboardEditor
 			{
 				case GridColumnRowSelectionModes.SelectRow:
 				{
-					int position2 = -1;
+					int newPosition = -1;
 
 					if ((0 <= position.X && position.X < m_targetGrid.ActualWidth) &&
 						(0 <= position.Y && position.Y < m_targetGrid.ActualHeight))
 					{
 						double yIter = 0;
-						position2 = 0;
+						newPosition = 0;
 
 						foreach (RowDefinition rowDef in m_targetGrid.RowDefinitions)
 						{
@@ -88,13 +88,13 @@ namespace Bririvia.KeyboardEditor
 							}
 
 							yIter += rowDef.ActualHeight;
-							position2++;
+							newPosition++;
 						}
 					}
 
-					if (this.SelectedPositon != position2)
+					if (this.SelectedPositon != newPosition)
 					{
-						this.SelectedPositon = position2;
+						this.SelectedPositon = newPosition;
 						AdornerLayer.GetAdornerLayer(this.AdornedElement).Update();
 					}
 				}
@@ -102,13 +102,13 @@ namespace Bririvia.KeyboardEditor
 
 				case GridColumnRowSelectionModes.SelectInsertionRow:
 				{
-					int position2 = -1;
+					int newPosition = -1;
 
 					if ((0 <= position.X && position.X < m_targetGrid.ActualWidth) &&
 						(0 <= position.Y && position.Y < m_targetGrid.ActualHeight))
 					{
 						double yIter = 0;
-						position2 = 0;
+						newPosition = 0;
 
 						foreach (RowDefinition rowDef in m_targetGrid.RowDefinitions)
 						{
@@ -118,13 +118,13 @@ namespace Bririvia.KeyboardEditor
 							}
 
 							yIter += rowDef.ActualHeight;
-							position2++;
+							newPosition++;
 						}
 					}
 
-					if (this.SelectedPositon != position2)
+					if (this.SelectedPositon != newPosition)
 					{
-						this.SelectedPositon = position2;
+						this.SelectedPositon = newPosition;
 						AdornerLayer.GetAdornerLayer(this.AdornedElement).Update();
 					}
 				}
@@ -132,13 +132,13 @@ namespace Bririvia.KeyboardEditor
 
 				case GridColumnRowSelectionModes.SelectColumn:
 				{
-					int position2 = -1;
+					int newPosition = -1;
 
 					if ((0 <= position.X && position.X < m_targetGrid.ActualWidth) &&
 						(0 <= position.Y && position.Y < m_targetGrid.ActualHeight))
 					{
 						double xIter = 0;
-						position2 = 0;
+						newPosition = 0;
 
 						foreach (ColumnDefinition colDef in m_targetGrid.ColumnDefinitions)
 						{
@@ -148,13 +148,13 @@ namespace Bririvia.KeyboardEditor
 							}
 
 							xIter += colDef.ActualWidth;
-							position2++;
+							newPosition++;
 						}
 					}
 
-					if (this.SelectedPositon != position2)
+					if (this.SelectedPositon != newPosition)
 					{
-						this.SelectedPositon = position2;
+						this.SelectedPositon = newPosition;
 						AdornerLayer.GetAdornerLayer(this.AdornedElement).Update();
 					}
 				}
@@ -162,13 +162,13 @@ namespace Bririvia.KeyboardEditor
 
 				case GridColumnRowSelectionModes.SelectInsertionColumn:
 				{
-					int position2 = -1;
+					int newPosition = -1;
 
 					if ((0 <= position.X && position.X < m_targetGrid.ActualWidth) &&
 						(0 <= position.Y && position.Y < m_targetGrid.ActualHeight))
 					{
 						double xIter = 0;
-						position2 = 0;
+						newPosition = 0;
 
 						foreach (ColumnDefinition colDef in m_targetGrid.ColumnDefinitions)
 						{
@@ -178,13 +178,13 @@ namespace Bririvia.KeyboardEditor
 							}
 
 							xIter += colDef.ActualWidth;
-							position2++;
+							newPosition++;
 						}
 					}
 
-					if (this.SelectedPositon != position2)
+					if (this.SelectedPositon != newPosition)
 					{
-						this.SelectedPositon = position2;
+						this.SelectedPositon = newPosition;
 						AdornerLayer.GetAdornerLayer(this.AdornedElement).Update();
 					}
 				}
