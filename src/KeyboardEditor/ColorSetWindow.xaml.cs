@@ -261,11 +261,11 @@ namespace Bririvia.KeyboardEditor
         private void ImportColorButton_Click(object sender, RoutedEventArgs e)
         {
             // 他のファイルを開いて色設定を足し込む
-            OpenCustomKeyboardWindow openCommand = new OpenCustomKeyboardWindow();
-            openCommand.Owner = this;
-            if (openCommand.ShowDialog() == true)
+            OpenCustomKeyboardWindow openKeyboardWindow = new OpenCustomKeyboardWindow();
+            openKeyboardWindow.Owner = this;
+            if (openKeyboardWindow.ShowDialog() == true)
             {
-                foreach (KeyButtonColorSet colorSet in openCommand.Keyboard.ColorSets)
+                foreach (KeyButtonColorSet colorSet in openKeyboardWindow.Keyboard.ColorSets)
                 {
                     colorSet.Name = GetUniqueColorName(colorSet.Name);
                     m_colorSetList.Add(colorSet);
