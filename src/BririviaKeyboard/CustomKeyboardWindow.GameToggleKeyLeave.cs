@@ -24,35 +24,36 @@ namespace Bririvia.Keyboard
                 return;
             }
 			// Maps each held element to its configured value; a repeated element keeps the last
-			// value, and a null OperateElementValues leaves the map empty and genki at None. The
-			// element arrays exist only on each platform's key type, so they are read through dynamic.
+			// value, and a null OperateElementValues leaves the map empty and operatingElements at
+			// None. The element arrays exist only on each platform's key type, so they are read
+			// through dynamic.
 			dynamic operateKey = gameElementKey;
-			Dictionary<GameControllerElements,sbyte> tebi = new Dictionary<GameControllerElements, sbyte>();
-			GameControllerElements genki = GameControllerElements.None;
+			Dictionary<GameControllerElements,sbyte> operateElementValues = new Dictionary<GameControllerElements, sbyte>();
+			GameControllerElements operatingElements = GameControllerElements.None;
             for( int i = 0; operateKey.OperateElementValues!=null && i < operateKey.OperateElementValues.Length; i++){
-				GameControllerElements mambeni = (GameControllerElements)operateKey.OperateElementValues[i].Element;
-				// genki accumulates every held element as flags so the SetOrReset case can test them
-				// all at once.
-				genki |= mambeni;
-				tebi[mambeni] = operateKey.OperateElementValues[i].Value;
+				GameControllerElements element = (GameControllerElements)operateKey.OperateElementValues[i].Element;
+				// operatingElements accumulates every held element as flags so the SetOrReset case can
+				// test them all at once.
+				operatingElements |= element;
+				operateElementValues[element] = operateKey.OperateElementValues[i].Value;
 			}
 			Dictionary<GameControllerElements,sbyte> additionalValues = new Dictionary<GameControllerElements, sbyte>();
 			GameControllerElements additionalElements = GameControllerElements.None;
 			for( int i = 0; operateKey.AdditionalOperateElementValues!=null && i < operateKey.AdditionalOperateElementValues.Length; i++){
-				GameControllerElements mambeni = (GameControllerElements)operateKey.AdditionalOperateElementValues[i].Element;
-				additionalElements |= mambeni;
-				additionalValues[mambeni] = operateKey.AdditionalOperateElementValues[i].Value;
+				GameControllerElements element = (GameControllerElements)operateKey.AdditionalOperateElementValues[i].Element;
+				additionalElements |= element;
+				additionalValues[element] = operateKey.AdditionalOperateElementValues[i].Value;
 			}
 			// Nothing is reset unless the key both holds elements and adds extra ones; either list
 			// empty or null skips the call.
-			if( genki != GameControllerElements.None && additionalElements != GameControllerElements.None ){
+			if( operatingElements != GameControllerElements.None && additionalElements != GameControllerElements.None ){
 				try {
 					switch(gameElementKey.OperateMode){
 						// SetOrReset resets the extra elements only while every held element is still
 						// operating; a partial set leaves them untouched.
 						case GameToggleKeyOperationModes.SetOrReset://オンオフが指定された場合には、追加操作のゲーム要素を非検出にする。
 							//キーの操作しているゲーム要素がすべて操作中の場合
-							if((CustomKeyboardStates.Instance.OperatingGameElements & genki)==genki){
+							if((CustomKeyboardStates.Instance.OperatingGameElements & operatingElements)==operatingElements){
 								//操作の反映
 								CustomKeyboardStates.Instance.OperatingGameElements =
 									m_gameServiceClient.SetElementValue(
