@@ -406,7 +406,7 @@ namespace Bririvia.Keyboard
                 var height = System.Windows.SystemParameters.PrimaryScreenHeight / 3
                            + System.Windows.SystemParameters.PrimaryScreenHeight / 10;
                 var width = (int)(height * this.Width / this.Height);
-                size = new Size((double)width, (double)height);
+                size = new Size(width, height);
 
                 // 初期位置は作業領域の下端中央にする
                 var workArea = System.Windows.SystemParameters.WorkArea;
@@ -1623,8 +1623,8 @@ namespace Bririvia.Keyboard
             // found, which is the top-most visible button.
             VisualTreeHelper.HitTest(
                 this,
-                obj => (!(obj is UIElement))
-                           || (((UIElement)(object)obj).Visibility == Visibility.Visible)
+                visual => (!(visual is UIElement))
+                           || (((UIElement)visual).Visibility == Visibility.Visible)
                            ? HitTestFilterBehavior.Continue
                            : HitTestFilterBehavior.ContinueSkipSelfAndChildren,
                 result =>
@@ -1632,7 +1632,7 @@ namespace Bririvia.Keyboard
                     var target = MiscHelper.FindVisualParent<ButtonBase>(result.VisualHit);
                     if (target != null)
                     {
-                        hitElement = (FrameworkElement)target;
+                        hitElement = target;
                         return HitTestResultBehavior.Stop;
                     }
                     return HitTestResultBehavior.Continue;
@@ -1655,8 +1655,8 @@ namespace Bririvia.Keyboard
             // to have asked CanInvokeClick first. If no button is hit, null is passed on.
             VisualTreeHelper.HitTest(
                 this,
-                obj => (!(obj is UIElement))
-                           || (((UIElement)(object)obj).Visibility == Visibility.Visible)
+                visual => (!(visual is UIElement))
+                           || (((UIElement)visual).Visibility == Visibility.Visible)
                            ? HitTestFilterBehavior.Continue
                            : HitTestFilterBehavior.ContinueSkipSelfAndChildren,
                 result =>
@@ -1664,7 +1664,7 @@ namespace Bririvia.Keyboard
                     var target = MiscHelper.FindVisualParent<ButtonBase>(result.VisualHit);
                     if (target != null)
                     {
-                        hitElement = (FrameworkElement)target;
+                        hitElement = target;
                         return HitTestResultBehavior.Stop;
                     }
                     return HitTestResultBehavior.Continue;
@@ -1766,8 +1766,8 @@ namespace Bririvia.Keyboard
                     FrameworkElement hitElement = null;
                     VisualTreeHelper.HitTest(
                         this,
-                        obj => (!(obj is UIElement))
-                                   || (((UIElement)(object)obj).Visibility == Visibility.Visible)
+                        visual => (!(visual is UIElement))
+                                   || (((UIElement)visual).Visibility == Visibility.Visible)
                                    ? HitTestFilterBehavior.Continue
                                    : HitTestFilterBehavior.ContinueSkipSelfAndChildren,
                         hitResult =>
@@ -1775,7 +1775,7 @@ namespace Bririvia.Keyboard
                             var target = MiscHelper.FindVisualParent<ButtonBase>(hitResult.VisualHit);
                             if (target != null)
                             {
-                                hitElement = (FrameworkElement)target;
+                                hitElement = target;
                                 return HitTestResultBehavior.Stop;
                             }
                             return HitTestResultBehavior.Continue;
@@ -2306,14 +2306,14 @@ namespace Bririvia.Keyboard
             FrameworkElement hitElement = null;
             VisualTreeHelper.HitTest(
                 this,
-                obj => (!(obj is UIElement)) || (((UIElement)(object)obj).Visibility == Visibility.Visible) ?
+                visual => (!(visual is UIElement)) || (((UIElement)visual).Visibility == Visibility.Visible) ?
                     HitTestFilterBehavior.Continue : HitTestFilterBehavior.ContinueSkipSelfAndChildren,
                 result =>
                 {
                     var target = MiscHelper.FindVisualParent<ButtonBase>(result.VisualHit);
                     if (target != null)
                     {
-                        hitElement = (FrameworkElement)target;
+                        hitElement = target;
                         return HitTestResultBehavior.Stop;
                     }
                     return HitTestResultBehavior.Continue;
