@@ -1799,7 +1799,7 @@ namespace Bririvia.Keyboard
                         var expandElements = GetExpandElementsCore(hitElement);
                         var elementDictionary = new Dictionary<FrameworkElement, FrameworkElement>();
                         var rect = System.Windows.Rect.Empty;
-                        var rightBottomPoint = new Point(0, 0);
+                        var topLeftPoint = new Point(0, 0);
                         // This panel holds the clones at their offsets relative to the hit key. It
                         // is wrapped in a sized canvas and a Viewbox below.
                         var expandPanel = new Canvas();
@@ -1819,8 +1819,8 @@ namespace Bririvia.Keyboard
                             // This keeps the smallest offset seen. It starts at 0, so it never
                             // goes above 0. It ends as the top-left corner of the group relative
                             // to the hit key. Example: offsets -60, 0 and +60 leave X at -60.
-                            rightBottomPoint.X = Math.Min(rightBottomPoint.X, transformedBounds.X);
-                            rightBottomPoint.Y = Math.Min(rightBottomPoint.Y, transformedBounds.Y);
+                            topLeftPoint.X = Math.Min(topLeftPoint.X, transformedBounds.X);
+                            topLeftPoint.Y = Math.Min(topLeftPoint.Y, transformedBounds.Y);
                             var screenPosition = element.PointToScreen(new Point(0, 0));
                             var deviceSize = MiscHelper.TransformToDevice(new Point(element.ActualWidth, element.ActualHeight));
                             if (rect == System.Windows.Rect.Empty)
@@ -1938,8 +1938,8 @@ namespace Bririvia.Keyboard
                         // of or above the hit key land at zero or positive canvas positions.
                         // Example: a minimum X of -60 moves the panel right by 60, so the leftmost
                         // clone sits at canvas X 0.
-                        Canvas.SetLeft(expandPanel, -rightBottomPoint.X);
-                        Canvas.SetTop(expandPanel, -rightBottomPoint.Y);
+                        Canvas.SetLeft(expandPanel, -topLeftPoint.X);
+                        Canvas.SetTop(expandPanel, -topLeftPoint.Y);
                         expandPanel.Width = expandSize.X;
                         expandPanel.Height = expandSize.Y;
                         var canvas = new Canvas();
@@ -2074,9 +2074,9 @@ namespace Bririvia.Keyboard
                 var clonedPanel = new Grid();
                 // Children are cloned recursively, so nested panels of images, text and shapes are
                 // copied to any depth.
-                foreach (var children in target.Children)
+                foreach (var child in target.Children)
                 {
-                    clonedPanel.Children.Add((UIElement)CloneContent(children));
+                    clonedPanel.Children.Add((UIElement)CloneContent(child));
                 }
                 newContent = clonedPanel;
             }
@@ -2088,41 +2088,41 @@ namespace Bririvia.Keyboard
                     Width = target.Width,
                     Height = target.Height
                 };
-                foreach (var children in target.Children)
+                foreach (var child in target.Children)
                 {
-                    clonedPanel.Children.Add((UIElement)CloneContent(children));
+                    clonedPanel.Children.Add((UIElement)CloneContent(child));
                 }
                 newContent = clonedPanel;
             }
             else if (content is Rectangle)
             {
-                var clone = (Rectangle)content;
+                var source = (Rectangle)content;
                 var rectangle = new Rectangle()
                 {
-                    Width = clone.Width,
-                    Height = clone.Height,
-                    StrokeThickness = clone.StrokeThickness,
-                    Stroke = clone.Stroke,
-                    Fill = clone.Fill
+                    Width = source.Width,
+                    Height = source.Height,
+                    StrokeThickness = source.StrokeThickness,
+                    Stroke = source.Stroke,
+                    Fill = source.Fill
                 };
                 // Canvas offsets are copied so that shapes placed inside a Canvas keep their
                 // positions in the clone.
-                Canvas.SetLeft(rectangle, Canvas.GetLeft(clone));
-                Canvas.SetTop(rectangle, Canvas.GetTop(clone));
+                Canvas.SetLeft(rectangle, Canvas.GetLeft(source));
+                Canvas.SetTop(rectangle, Canvas.GetTop(source));
                 newContent = rectangle;
             }
             else if (content is Path)
             {
-                var clone = (Path)content;
+                var source = (Path)content;
                 var path = new Path()
                 {
-                    Data = clone.Data,
-                    StrokeThickness = clone.StrokeThickness,
-                    Stroke = clone.Stroke,
-                    Fill = clone.Fill
+                    Data = source.Data,
+                    StrokeThickness = source.StrokeThickness,
+                    Stroke = source.Stroke,
+                    Fill = source.Fill
                 };
-                Canvas.SetLeft(path, Canvas.GetLeft(clone));
-                Canvas.SetTop(path, Canvas.GetTop(clone));
+                Canvas.SetLeft(path, Canvas.GetLeft(source));
+                Canvas.SetTop(path, Canvas.GetTop(source));
                 newContent = path;
             }
             return newContent;
@@ -2277,14 +2277,14 @@ namespace Bririvia.Keyboard
         /// <returns>キー要素。</returns>
         private FrameworkElement GetKeyElement(double x)
         {
-            var tmpPanel = this.GetKeyLayoutPanel();
+            var keyLayoutPanel = this.GetKeyLayoutPanel();
             // Returns null when a derived keyboard provides no layout panel.
-            if (tmpPanel == null)
+            if (keyLayoutPanel == null)
                 return null;
 
             // The Y of the layout panel's top edge in screen coordinates is combined with the
             // given X, so the search looks along the panel's first row.
-            var currPos = tmpPanel.PointToScreen(new Point(0, 0));
+            var currPos = keyLayoutPanel.PointToScreen(new Point(0, 0));
             currPos.X = x;
 
             var target = this.GetKeyElement(currPos);
