@@ -235,7 +235,7 @@ namespace Bririvia.Keyboard
 				// The name is matched against every localized family name, so either the English
 				// or the localized name of a font is accepted. The comparison is culture-aware and
 				// case-sensitive.
-				FontFamily f = Fonts.SystemFontFamilies.FirstOrDefault(item =>
+				FontFamily matchingFamily = Fonts.SystemFontFamilies.FirstOrDefault(item =>
 				{
 					foreach (var family in item.FamilyNames)
 					{
@@ -246,9 +246,9 @@ namespace Bririvia.Keyboard
 					}
 					return false;
 				});
-				if (f != null)
+				if (matchingFamily != null)
 				{
-					fontFamily = f;
+					fontFamily = matchingFamily;
 				}
 			}
 			target.SetValue(TextElement.FontFamilyProperty, fontFamily);

@@ -460,9 +460,9 @@ namespace Bririvia.Keyboard
             {
                 if (m_settingWindow != null)
                 {
-                    WindowInteropHelper wih1 = new WindowInteropHelper(m_settingWindow);
-                    WindowInteropHelper wih2 = new WindowInteropHelper(m_minimizeWindow);
-                    Win32Imports.SetWindowPos(wih2.Handle, wih1.Handle, 0, 0, 0, 0,
+                    WindowInteropHelper settingWindowHelper = new WindowInteropHelper(m_settingWindow);
+                    WindowInteropHelper minimizeWindowHelper = new WindowInteropHelper(m_minimizeWindow);
+                    Win32Imports.SetWindowPos(minimizeWindowHelper.Handle, settingWindowHelper.Handle, 0, 0, 0, 0,
                         Win32Imports.SWP_NOACTIVATE | Win32Imports.SWP_NOMOVE | Win32Imports.SWP_NOSIZE);
                 }
             }), DispatcherPriority.Render);
@@ -639,9 +639,9 @@ namespace Bririvia.Keyboard
 
             // BringAllWindowTop assumes BringAllWindowBottom ran first; otherwise the dictionary
             // is null here.
-            foreach (var ownerDict in m_ownerWindowDictionary)
+            foreach (var ownerEntry in m_ownerWindowDictionary)
             {
-                ownerDict.Key.Owner = ownerDict.Value;
+                ownerEntry.Key.Owner = ownerEntry.Value;
             }
             m_ownerWindowDictionary.Clear();
         }
