@@ -14,7 +14,7 @@ namespace Bririvia.Keyboard
     /// <summary>
     /// CustomKeyboardWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class CustomKeyboardWindow : global::Bririvia.Keyboard.KeyboardWindowBase, INotifyPropertyChanged, IEyeGazePointListener
+    public partial class CustomKeyboardWindow : KeyboardWindowBase, INotifyPropertyChanged, IEyeGazePointListener
     {
         // ユーザーボタンのキー操作に応答
         private void OnGameKeyOperatorEnter(GameElementKey gameElementKey)

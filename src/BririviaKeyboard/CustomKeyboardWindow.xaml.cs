@@ -24,7 +24,7 @@ namespace Bririvia.Keyboard
     /// <summary>
     /// CustomKeyboardWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class CustomKeyboardWindow : KeyboardWindowBase, global::System.ComponentModel.INotifyPropertyChanged, IEyeGazePointListener
+    public partial class CustomKeyboardWindow : KeyboardWindowBase, INotifyPropertyChanged, IEyeGazePointListener
     {
         /// <summary>
         /// 現在のアナログスティック
