@@ -3,7 +3,7 @@ using System;
 namespace Bririvia.Game
 {
     /// <summary>
-    /// 一組の図形要素を表すクラスです
+    /// コンボの一段の入力を表すクラスです
     /// </summary>
     public class ComboData
     {
@@ -20,12 +20,12 @@ namespace Bririvia.Game
         public GameControllerElements[] TargetElements { get; set; }
 
         /// <summary>
-        /// 図形の大きさを表す配列を取得または設定します．
+        /// 入力要素の値を表す配列を取得または設定します．
         /// </summary>
         public SByte[] Values { get; set; }
 
         /// <summary>
-        /// 図形要素の開始時刻を取得または設定します．
+        /// この段の入力までの待ち時間（ミリ秒）を取得または設定します．
         /// </summary>
         public UInt32 WaitTime { get; set; }
     }
