@@ -14,9 +14,9 @@ namespace std
     {
         // static method - indirect invocation
         [SpecialName]
-        public static unsafe void Destroy(exception_ptr* A_0)
+        public static unsafe void Destroy(exception_ptr* exceptionPtr)
         {
-            Module1.__ExceptionPtrDestroy((void*)A_0);
+            Module1.__ExceptionPtrDestroy(exceptionPtr);
         }
 
         // field
