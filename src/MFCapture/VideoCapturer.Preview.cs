@@ -34,7 +34,7 @@ namespace MFCapture
                     CPreview* preview = this.m_preview;
                     this.m_preview = null;
                     Module1.preview_Destroy(preview);
-                    Module1.delete((void*)preview, 152UL);
+                    Module1.delete(preview, 152UL);
                 }
             }
         }

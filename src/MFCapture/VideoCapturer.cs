@@ -93,18 +93,17 @@ namespace MFCapture
             EventHandler prepareRecordingCompletedEvent = this.PrepareRecordingCompletedEvent;
             if (prepareRecordingCompletedEvent != null)
             {
-                prepareRecordingCompletedEvent((Object)sender, e);
+                prepareRecordingCompletedEvent(sender, e);
             }
         }
 
         // method - direct invocation
         public void OnPrepareRecordingCompleted()
         {
-            EventArgs e = (EventArgs)(EventArgs.Empty);
             EventHandler prepareRecordingCompletedEvent = this.PrepareRecordingCompletedEvent;
             if (prepareRecordingCompletedEvent != null)
             {
-                prepareRecordingCompletedEvent(this, e);
+                prepareRecordingCompletedEvent(this, EventArgs.Empty);
             }
         }
 
@@ -179,7 +178,7 @@ namespace MFCapture
                     this.CreatePreview(cameraID);
 
                     nativeFilePath = Marshal.StringToHGlobalUni(filePath);
-                    Module1.preview_CreateRecorder(this.m_preview, unchecked((char*)((void*)nativeFilePath)));
+                    Module1.preview_CreateRecorder(this.m_preview, (char*)nativeFilePath);
 
                     success = true;
                 }
@@ -300,14 +299,14 @@ namespace MFCapture
                             // with.
                             if (!constructed)
                             {
-                                Module1.delete((void*)allocated, 152UL);
+                                Module1.delete(allocated, 152UL);
                             }
                         }
                         // m_preview is set before preview_Initialize, so if initialization throws,
                         // DeletePreview in the outer finally can release the constructed preview.
                         this.m_preview = created;
 
-                        Module1.preview_Initialize(this.m_preview, unchecked((char*)((void*)nativeCameraID)));
+                        Module1.preview_Initialize(this.m_preview, (char*)nativeCameraID);
                     }
 
                     success = true;
