@@ -145,16 +145,14 @@ namespace MFCapture
         {
             unsafe
             {
-                bool initialized = true;
-
                 // The preview is stopped and deleted before MFShutdown, so it is released while
                 // the platform is still running. This runs even when Initialize was never called.
                 this.StopPreview();
                 this.DeletePreview();
 
-                // Comparing with a local true means shutdown runs only after a successful
-                // Initialize, so a second Uninitialize, or a Dispose after Uninitialize, skips it.
-                if (this.m_initialized == initialized)
+                // Shutdown runs only after a successful Initialize, so a second Uninitialize, or
+                // a Dispose after Uninitialize, skips it.
+                if (this.m_initialized)
                 {
                     Module1.MFShutdown();
                     Module1.CoUninitialize();
