@@ -28,7 +28,7 @@ namespace Bririvia.Game {
 		/// otherwise, so it never reaches the device; 127 lies outside the -100..100 range the
 		/// worker clamps to.
 		/// </summary>
-		private const sbyte ToggleControllerElementValue = ( sbyte ) 127;
+		private const sbyte ToggleControllerElementValue = 127;
 
 		/// <summary>
 		/// Minimum hold times in milliseconds: a press lasts at least 40 ms before its release, and
