@@ -286,24 +286,24 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             // missing child from a real error of 0.
             var resultData = new CalibrationData();
 
-            var calibxml_result = containerElement.Element(valueName);
-            if (calibxml_result != null)
+            var calibxml_value = containerElement.Element(valueName);
+            if (calibxml_value != null)
             {
                 // This parse uses the invariant culture, like the others. A non-numeric value
                 // throws a FormatException.
-                resultData.Value = float.Parse(calibxml_result.Value, CultureInfo.InvariantCulture);
+                resultData.Value = float.Parse(calibxml_value.Value, CultureInfo.InvariantCulture);
             }
 
-            var calibxml_deg = containerElement.Element(leftEyesValueName);
-            if (calibxml_deg != null)
+            var calibxml_left = containerElement.Element(leftEyesValueName);
+            if (calibxml_left != null)
             {
-                resultData.LeftEyesValue = float.Parse(calibxml_deg.Value, CultureInfo.InvariantCulture);
+                resultData.LeftEyesValue = float.Parse(calibxml_left.Value, CultureInfo.InvariantCulture);
             }
 
-            var calibxml_degl = containerElement.Element(rightEyesValueName);
-            if (calibxml_degl != null)
+            var calibxml_right = containerElement.Element(rightEyesValueName);
+            if (calibxml_right != null)
             {
-                resultData.RightEyesValue = float.Parse(calibxml_degl.Value, CultureInfo.InvariantCulture);
+                resultData.RightEyesValue = float.Parse(calibxml_right.Value, CultureInfo.InvariantCulture);
             }
 
             return resultData;
