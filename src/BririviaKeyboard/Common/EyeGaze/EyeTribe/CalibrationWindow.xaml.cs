@@ -230,9 +230,8 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                     // must run before any frames are adjusted on the success panel.
                     GazePointAdjuster.Instance.SetCalibrationResult(e.Data, 3, 3, new Size(SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight));
 
-                    // The brush named gray is actually filled green. The mean estimated gaze
-                    // points below are drawn with it.
-                    SolidColorBrush grayBrush = new SolidColorBrush(Colors.Green);
+                    // The mean estimated gaze points below are drawn with the green brush.
+                    SolidColorBrush greenBrush = new SolidColorBrush(Colors.Green);
                     SolidColorBrush blackBrush = new SolidColorBrush(Colors.Black);
                     SolidColorBrush yellowBrush = new SolidColorBrush(Colors.Yellow);
                     SolidColorBrush redBrush = new SolidColorBrush(Colors.Red);
@@ -283,7 +282,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                         calPoint = new Ellipse();
                         calPoint.Width = 10;
                         calPoint.Height = 10;
-                        calPoint.Fill = grayBrush;
+                        calPoint.Fill = greenBrush;
                         Canvas.SetLeft(calPoint, point.MeanEstimatedCoordinates.X - calPoint.Width / 2);
                         Canvas.SetTop(calPoint, point.MeanEstimatedCoordinates.Y - calPoint.Height / 2);
                         ResultPointCanvas.Children.Add(calPoint);
