@@ -939,7 +939,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
 						// Each screenshot's DisplayTime is the time until the next capture. It is
 						// set only when that next capture happens.
-						imageSlideData.DisplayTime = ((TimeSpan)(now - lastTime)).TotalSeconds;
+						imageSlideData.DisplayTime = (now - lastTime).TotalSeconds;
 
 						lastTime = DateTime.Now;
 
@@ -956,7 +956,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 				}
 
 				// The last screenshot lasts until the logging stop time written by RecordData.
-				imageSlideData.DisplayTime = ((TimeSpan)(new DateTime(Thread.VolatileRead(ref m_loggingStopTime)) - lastTime)).TotalSeconds;
+				imageSlideData.DisplayTime = (new DateTime(Thread.VolatileRead(ref m_loggingStopTime)) - lastTime).TotalSeconds;
 
 			}
 			catch (Exception exc)

@@ -133,7 +133,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
             // The tracker works in screen pixels while the canvas works in panel coordinates. The
             // screen point is parked in Tag until the delay timer hands it to the client.
             Point screenPoint = CaliblationPanel.PointToScreen(point);
-            CaliblationPanel.Tag = (object)screenPoint;
+            CaliblationPanel.Tag = screenPoint;
             Canvas.SetLeft(CalibrationPoint, point.X - CalibrationPoint.Width / 2);
             Canvas.SetTop(CalibrationPoint, point.Y - CalibrationPoint.Height / 2);
             CalibrationPoint.Visibility = Visibility.Visible;
