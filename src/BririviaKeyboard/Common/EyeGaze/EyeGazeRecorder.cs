@@ -117,7 +117,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 		{
 			if (m_tm5Client != null)
 			{
-				m_tm5Client.ReportEyeDetailData -= new EventHandler<ReportEyeDetailDataEventArgs>(EyeGazeClient_ReportEyeDetailData);
+				m_tm5Client.ReportEyeDetailData -= new EventHandler<ReportEyeDetailDataEventArgs>(TM5Client_ReportEyeDetailData);
 
 				m_tm5Client = null;
 			}
@@ -126,7 +126,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 			{
 				m_tm5Client = (TM5Client)EyeGazeClient.Instance.CurrentClient;
 
-				m_tm5Client.ReportEyeDetailData += new EventHandler<ReportEyeDetailDataEventArgs>(EyeGazeClient_ReportEyeDetailData);
+				m_tm5Client.ReportEyeDetailData += new EventHandler<ReportEyeDetailDataEventArgs>(TM5Client_ReportEyeDetailData);
 			}
 		}
 
@@ -1029,7 +1029,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 			}
 		}
 
-		private void EyeGazeClient_ReportEyeDetailData(object sender, ReportEyeDetailDataEventArgs e)
+		private void TM5Client_ReportEyeDetailData(object sender, ReportEyeDetailDataEventArgs e)
 		{
 			lock (m_lockObj)
 			{
