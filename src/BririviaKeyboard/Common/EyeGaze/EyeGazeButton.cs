@@ -223,11 +223,10 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                         var parent = MiscHelper.FindVisualParent<Window>(this);
                         if (parent != null)
                         {
-                            var size = control.RenderSize;
                             // The size is passed through MiscHelper.TransformToDevice before the
                             // transform. This branch therefore measures the rectangle differently
                             // from the no-window branch below, which uses RenderSize directly.
-                            var pDev = MiscHelper.TransformToDevice(new Point(size.Width, control.RenderSize.Height));
+                            var pDev = MiscHelper.TransformToDevice(new Point(control.RenderSize.Width, control.RenderSize.Height));
                             var r = control.TransformToAncestor(parent).TransformBounds(new Rect(0, 0, pDev.X, pDev.Y));
                             var pos = parent.PointToScreen(r.Location);
                             r.X = pos.X;

@@ -239,11 +239,10 @@ namespace Bririvia.Keyboard.Common.EyeGaze
                         var parent = MiscHelper.FindVisualParent<Window>(this);
                         if (parent != null)
                         {
-                            var size = control.RenderSize;
                             // The size is converted by MiscHelper.TransformToDevice before
                             // transforming. The branch without a window skips this conversion, so
                             // the two branches can give different sizes.
-                            var pDev = MiscHelper.TransformToDevice(new Point(size.Width, control.RenderSize.Height));
+                            var pDev = MiscHelper.TransformToDevice(new Point(control.RenderSize.Width, control.RenderSize.Height));
                             var r = control.TransformToAncestor(parent).TransformBounds(new Rect(0, 0, pDev.X, pDev.Y));
                             var pos = parent.PointToScreen(r.Location);
                             r.X = pos.X;

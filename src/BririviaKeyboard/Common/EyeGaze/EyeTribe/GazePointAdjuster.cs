@@ -83,8 +83,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
                 int row2 = Math.Min(row + 1, m_rows.Length - 1);
                 Vector top = m_offsets[row, column] * (1 - tx) + m_offsets[row, column2] * tx;
                 Vector bottom = m_offsets[row2, column] * (1 - tx) + m_offsets[row2, column2] * tx;
-                Point adjusted = point + (top * (1 - ty) + bottom * ty);
-                return adjusted;
+                return point + (top * (1 - ty) + bottom * ty);
             }
         }
 
