@@ -117,7 +117,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 		{
 			if (m_tm5Client != null)
 			{
-				m_tm5Client.ReportEyeDetailData -= new EventHandler<ReportEyeDetailDataEventArgs>(EyeGazeClient_ReportEyeDetailData);
+				m_tm5Client.ReportEyeDetailData -= new EventHandler<ReportEyeDetailDataEventArgs>(TM5Client_ReportEyeDetailData);
 
 				m_tm5Client = null;
 			}
@@ -126,7 +126,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 			{
 				m_tm5Client = (TM5Client)EyeGazeClient.Instance.CurrentClient;
 
-				m_tm5Client.ReportEyeDetailData += new EventHandler<ReportEyeDetailDataEventArgs>(EyeGazeClient_ReportEyeDetailData);
+				m_tm5Client.ReportEyeDetailData += new EventHandler<ReportEyeDetailDataEventArgs>(TM5Client_ReportEyeDetailData);
 			}
 		}
 
@@ -939,7 +939,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 
 						// Each screenshot's DisplayTime is the time until the next capture. It is
 						// set only when that next capture happens.
-						imageSlideData.DisplayTime = ((TimeSpan)(now - lastTime)).TotalSeconds;
+						imageSlideData.DisplayTime = (now - lastTime).TotalSeconds;
 
 						lastTime = DateTime.Now;
 
@@ -956,7 +956,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 				}
 
 				// The last screenshot lasts until the logging stop time written by RecordData.
-				imageSlideData.DisplayTime = ((TimeSpan)(new DateTime(Thread.VolatileRead(ref m_loggingStopTime)) - lastTime)).TotalSeconds;
+				imageSlideData.DisplayTime = (new DateTime(Thread.VolatileRead(ref m_loggingStopTime)) - lastTime).TotalSeconds;
 
 			}
 			catch (Exception exc)
@@ -1029,7 +1029,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 			}
 		}
 
-		private void EyeGazeClient_ReportEyeDetailData(object sender, ReportEyeDetailDataEventArgs e)
+		private void TM5Client_ReportEyeDetailData(object sender, ReportEyeDetailDataEventArgs e)
 		{
 			lock (m_lockObj)
 			{
