@@ -166,8 +166,8 @@ namespace Bririvia.Keyboard
                     // コンボショートカット登録
                     if (m_shortcutComboDictionary == null)
                     {
-                        // The shortcut dictionary is only created when it is null, so entries from
-                        // a layout loaded earlier are kept.
+                        // The shortcut dictionary is only created when it is null; CloseKeyboard
+                        // clears it before each load, so it holds this keyboard's layouts only.
                         m_shortcutComboDictionary = new System.Collections.Generic.Dictionary<Data.Keyboard.KeyLayout, Bririvia.Game.ComboData[][]>();
                     }
                     var keyCodeTypeEnum = gameKeyLayout.GetGameControllerElementEnumType();
@@ -507,8 +507,8 @@ namespace Bririvia.Keyboard
             // コンボショートカットがあるかどうか
             if ((m_shortcutComboDictionary != null) && (m_shortcutComboDictionary.Count > 0))
             {
-                // Because the shortcut dictionary is kept across loads, this can be true even when
-                // the current keyboard has no game layout.
+                // CloseKeyboard cleared the shortcut dictionary before this load, so this is true
+                // only when the current keyboard has a game layout.
                 IsGameComboShortcutExisting = true;
             }
             else
