@@ -11,7 +11,7 @@ using System.Windows.Threading;
 namespace Bririvia.Keyboard
 {
     /// <summary>
-    /// CustomKeyboard.xaml の相互作用ロジック
+    /// CustomKeyboardWindow.xaml の相互作用ロジック
     /// </summary>
     public partial class CustomKeyboardWindow : KeyboardWindowBase, INotifyPropertyChanged, IEyeGazePointListener
     {

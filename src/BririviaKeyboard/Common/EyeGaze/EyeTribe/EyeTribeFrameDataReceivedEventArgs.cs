@@ -10,9 +10,9 @@ namespace Bririvia.Keyboard.Common.EyeGaze.EyeTribe
         #region コンストラクタ
 
         /// <summary>
-        /// 指定したEyeTribeFrameDataで初期化するコンストラクタ。
+        /// 指定したEyeGazeDataで初期化するコンストラクタ。
         /// </summary>
-        /// <param name="eyeData">EyeTribeFrameData。</param>
+        /// <param name="eyeData">EyeGazeData。</param>
         public EyeTribeFrameDataReceivedEventArgs(EyeGazeData eyeData)
         {
             // The gaze frame is kept as passed in; handlers read it through Data and cannot
