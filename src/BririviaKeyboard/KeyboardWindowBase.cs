@@ -444,8 +444,7 @@ namespace Bririvia.Keyboard
         {
             var windowInteropHelper = new WindowInteropHelper(this);
             var exStyle = Win32Imports.GetWindowLong(windowInteropHelper.Handle, (int)Win32Imports.GetWindowLongOffsets.GWL_EXSTYLE);
-            // WS_EX_NOACTIVATE
-            Win32Imports.SetWindowLong(windowInteropHelper.Handle, (int)Win32Imports.GetWindowLongOffsets.GWL_EXSTYLE, exStyle | 0x08000000);
+            Win32Imports.SetWindowLong(windowInteropHelper.Handle, (int)Win32Imports.GetWindowLongOffsets.GWL_EXSTYLE, exStyle | Win32Imports.WS_EX_NOACTIVATE);
 
             var win = HwndSource.FromHwnd(windowInteropHelper.Handle);
             // The hook only watches settings and device messages. It never sets handled, so every

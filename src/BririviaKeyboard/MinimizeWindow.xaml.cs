@@ -28,10 +28,10 @@ namespace Bririvia.Keyboard
 
         protected override void OnSourceInitialized(EventArgs e)
         {
-            // キーボードと同じく、押してもゲームからフォーカスを奪わない (WS_EX_NOACTIVATE)
+            // キーボードと同じく、押してもゲームからフォーカスを奪わない
             var handle = new WindowInteropHelper(this).Handle;
             var exStyle = Win32Imports.GetWindowLong(handle, Win32Imports.GWL_EXSTYLE);
-            Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, exStyle | 0x08000000);
+            Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, exStyle | Win32Imports.WS_EX_NOACTIVATE);
             base.OnSourceInitialized(e);
             EyeGazeClient.Instance.AddEyeGazeClickable(this);
         }

@@ -17,7 +17,6 @@ namespace Bririvia.Keyboard.Common.EyeGaze
     {
         const int WS_EX_TRANSPARENT = 0x20;
         const int WS_EX_TOOLWINDOW = 0x80;
-        const int WS_EX_NOACTIVATE = 0x08000000;
 
         /// <summary>視線の履歴を表示する時間。</summary>
         internal static readonly TimeSpan GazeHistoryTime = TimeSpan.FromSeconds(1);
@@ -51,7 +50,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
         {
             base.OnSourceInitialized(e);
             var handle = new WindowInteropHelper(this).Handle;
-            Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, Win32Imports.GetWindowLong(handle, Win32Imports.GWL_EXSTYLE) | WS_EX_TRANSPARENT | WS_EX_TOOLWINDOW | WS_EX_NOACTIVATE);
+            Win32Imports.SetWindowLong(handle, Win32Imports.GWL_EXSTYLE, Win32Imports.GetWindowLong(handle, Win32Imports.GWL_EXSTYLE) | WS_EX_TRANSPARENT | WS_EX_TOOLWINDOW | Win32Imports.WS_EX_NOACTIVATE);
         }
 
         /// <summary>
