@@ -177,9 +177,7 @@ namespace Bririvia.Keyboard.Common.EyeGaze
 					try
 					{
 						// When the start key is changed in settings, spin until the new key is
-						// released so that the press used to set it does not start a recording. A
-						// settings value that cannot be cast to Key skips this pass and is read
-						// again.
+						// released so that the press used to set it does not start a recording.
 						if (KeyInterop.VirtualKeyFromKey(desktopRecordingStartKey) != Settings.Default.DesktopRecordStartKey)
 						{
 							desktopRecordingStartKey = KeyInterop.KeyFromVirtualKey(Settings.Default.DesktopRecordStartKey);
